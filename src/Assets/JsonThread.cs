@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace JALNEDOR.Json
+{
+	public class JsonThread : MonoBehaviour
+	{ }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ProfileButton : MonoBehaviour
+{
+    public void OpenMyProfile()
+    {
+        ProfileManager.Instance.OpenMyProfile();
+    }
+}

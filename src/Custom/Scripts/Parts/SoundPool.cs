@@ -1,0 +1,28 @@
+using UnityEngine;
+
+/// <summary>
+/// 使用するサウンドのプール
+/// </summary>
+public class SoundPool : ScriptableObject
+{
+	[SerializeField]
+	private AudioClip[] _bgm;
+	[SerializeField]
+	private AudioClip[] _se;
+
+	public AudioClip[] Bgm
+	{
+		get
+		{
+			return _bgm;
+		}
+	}
+
+	public AudioClip[] Se
+	{
+		get
+		{
+			return _se;
+		}
+	}
+}

@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+
+namespace JALNEDOR.AssetBundle
+{
+    /// <summary>
+    /// AssetBundleから読み込んだSpriteをSpriteRendererに設定するクラス
+    /// </summary>
+    public abstract class AssetBundleSpriteControllerBase : AssetBundleControllerBase<SpriteRenderer, Sprite>
+    {
+        /// <summary>
+        /// SpriteRendererコンポーネント
+        /// </summary>
+        /// <value>The target.</value>
+        public virtual SpriteRenderer Target
+        {
+            get {
+                if (_target == null) {
+                    _target = gameObject.GetComponent<SpriteRenderer>();
+                    if (_target == null) {
+                        _target = gameObject.AddComponent<SpriteRenderer>();
+                    }
+                }
+                return _target;
+            }
+        }
+
+        /// <summary>
+        /// SpriteRendererにアセットを設定する
+        /// </summary>
+        protected override void SetAsset(SpriteRenderer target, Sprite asset)
+        {
+            target.sprite = asset;
+        }
+
+        protected override string ResetFileName()
+        {
+            return Target.sprite.name;
+        }
+
+        protected override UnityEngine.Object ResetAsset()
+        {
+            return Target.sprite;
+        }
+    }
+}
