@@ -1042,6 +1042,11 @@ public static readonly List<MstUnit> MstUnitList = new List<MstUnit>
     SceneChange.FadeInOut("Game");
   }
 
+  public static void GameStart()
+  {
+    GameStart(string.Empty, true, false, false);
+  }
+
 	public static UnitHaveMaxDto GetUnitHaveMaxDto(int id)
 	{
 		int index = id - 1;
@@ -1149,7 +1154,7 @@ public static readonly List<MstUnit> MstUnitList = new List<MstUnit>
 		}
 	}
 
-	public static bool CheckCurrency(Currency currency, int price, bool changeUser)
+	public static bool CheckCurrency(Currency currency, int price, bool changeUser = false)
 	{
 		switch (currency)
 		{

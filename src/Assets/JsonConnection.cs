@@ -31,9 +31,9 @@ namespace JALNEDOR.Json
 
 		public string Log { get; private set; }
 
-		public JsonController(string url, Action<Result> success, Action failure, params object[] parameter)
+		public JsonController(string url, Action<Result> success, Action failure = null, params object[] args)
 		{
-			this.Initialise(url, false, DefaultTimeLimit, success, failure, parameter);
+			this.Initialise(url, false, DefaultTimeLimit, success, failure, args);
 		}
 
 		public JsonController(string url, float? timeLimit, Action<Result> success, Action failure, params object[] parameter)

@@ -14,9 +14,9 @@ namespace JALNEDOR.AssetBundle
         /// <value>The name of the file.</value>
         public string AssetName { get; private set; }
 
-        private AssetBundle _assetBundle;
+        private UnityEngine.AssetBundle _assetBundle;
 
-        public AssetLoader(AssetBundle assetBundle, string assetName)
+        public AssetLoader(UnityEngine.AssetBundle assetBundle, string assetName)
         {
             _assetBundle = assetBundle;
             AssetName = assetName;

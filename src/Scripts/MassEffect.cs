@@ -434,7 +434,7 @@ public class MassEffect : MonoBehaviour
     /// <param name="damageCalc">ダメージ計算を行うか</param>
     /// <param name="pursueDamagePercent">追撃のダメージ％</param>
     /// <param name="battleUnitList">戦闘するユニットリスト。nullの場合は相手のユニット全員で戦闘を行う</param>
-    public void SetDamage(UnitManager atk, bool isPlayer, bool damageCalc, float pursueDamagePercent, List<UnitManager> battleUnitList)
+    public void SetDamage(UnitManager atk, bool isPlayer, bool damageCalc, float pursueDamagePercent = 0f, List<UnitManager> battleUnitList = null)
     {
         List<UnitManager> tgUmList = battleUnitList != null ? battleUnitList : (!isPlayer ? playerUnitList : enemyUnitList);
         UnitManager df = null;

@@ -37,7 +37,7 @@ public class MiniStatusWindow : MonoBehaviour
     {
         // 表示切り替え
         UnitManager.GetDeckIconSprite(unitManager.unitId, image);
-        if (unitManager.pieceType > UnitManager.PieceType.Queen)
+        if (unitManager.pieceType > PieceType.OU)
             typeImage.sprite = UnitManager.GetPieceSpriteWithRareAndNari(unitManager.unitId);
         else
             typeImage.sprite = UnitManager.GetPieceSpriteWithRare(unitManager.unitId);

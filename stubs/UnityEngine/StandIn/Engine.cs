@@ -2,6 +2,8 @@
 // call to load scenes and run frames. Unity's own player does this natively; this is not Unity API.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.StandIn
@@ -29,35 +31,120 @@ namespace UnityEngine.StandIn
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
-        /// <summary>A fresh engine: no objects, scenes, time, PlayerPrefs cache or static engine state left.</summary>
-        public static void Reset() => throw new NotImplementedException();
+        /// <summary>Called by Reset, so that other static engine state (WWW, caches) clears too.</summary>
+        public static event Action Resetting;
 
-        public static void SetScenes(IEnumerable<SceneSpec> scenes) => throw new NotImplementedException();
+        /// <summary>Exceptions the engine caught and logged (thrown by Awake/Start/Update/..., coroutines), as Unity logs them.</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
+        /// <summary>HTTP requests in flight (WWW); while above 0 each frame sleeps a little real time.</summary>
+        internal static int RequestsInFlight;
+
+        static string s_TempData;
+        internal static string Data
+        {
+            get
+            {
+                if (!string.IsNullOrEmpty(DataFolder)) { Directory.CreateDirectory(DataFolder); return DataFolder; }
+                s_TempData ??= Directory.CreateTempSubdirectory("unity-standin-").FullName;
+                return s_TempData;
+            }
+        }
+
+        /// <summary>A fresh engine: no objects, scenes, time, PlayerPrefs cache or static engine state left (execution-order hints stay).</summary>
+        public static void Reset()
+        {
+            Runtime.Clear();
+            Time.Reset();
+            Input.Reset();
+            PlayerPrefs.Reset();
+            Resources.Reset();
+            HostMap.Clear();
+            QuitRequested = false;
+            Exceptions.Clear();
+            RequestsInFlight = 0;
+            Resetting?.Invoke();
+        }
+
+        public static void SetScenes(IEnumerable<SceneSpec> scenes)
+        {
+            Runtime.Specs.Clear();
+            Runtime.Specs.AddRange(scenes);
+        }
+
+        /// <summary>Script execution order (Unity's Project Settings): lower runs first in Awake/OnEnable at a scene load, Start, Update and LateUpdate.
+        /// typeName is a class's full or short name.</summary>
+        public static void ExecutionOrder(string typeName, int order)
+        {
+            Runtime.Orders[typeName] = order;
+            Runtime.OrdersChanged();
+        }
 
         /// <summary>Loads build index 0, then calls each [RuntimeInitializeOnLoadMethod] method of these assemblies (as Unity does, after the first scene loads), then runs one frame.</summary>
-        public static void Start(params Assembly[] scripts) => throw new NotImplementedException();
+        public static void Start(params Assembly[] scripts)
+        {
+            var methods = scripts.SelectMany(a => a.GetTypes())
+                .SelectMany(t => t.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                .Select(m => (m, a: m.GetCustomAttribute<RuntimeInitializeOnLoadMethodAttribute>()))
+                .Where(x => x.a != null && x.m.GetParameters().Length == 0).ToList();
+            void Run(RuntimeInitializeLoadType when)
+            {
+                foreach (var (m, a) in methods.Where(x => x.a.loadType == when))
+                {
+                    try { m.Invoke(null, null); }
+                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+                }
+            }
+            Run(RuntimeInitializeLoadType.BeforeSceneLoad);
+            var first = Runtime.Specs.FirstOrDefault(s => s.BuildIndex == 0) ?? throw new InvalidOperationException("no scene with build index 0");
+            Runtime.LoadNow(first);
+            Run(RuntimeInitializeLoadType.AfterSceneLoad);
+            Frame();
+        }
 
-        /// <summary>One frame: game time += Time.deltaTime; Awake/OnEnable/Start of new objects, Update, coroutines, LateUpdate, destroys, pending scene loads.</summary>
-        public static void Frame() => throw new NotImplementedException();
+        /// <summary>One frame: game time += Time.deltaTime; Start of new objects, Update, coroutines, one-shot animations, LateUpdate,
+        /// end-of-frame coroutines, destroys, a pending scene load (old scene destroyed, Build, Awake/OnEnable).</summary>
+        public static void Frame() => Runtime.Frame();
 
-        /// <summary>True while something waits: a WWW in flight, or a coroutine waiting on game time.</summary>
-        public static bool Busy => throw new NotImplementedException();
+        /// <summary>True while something waits: a WWW in flight, a live coroutine, a one-shot animation, a pending Start, destroy or scene load.</summary>
+        public static bool Busy => Runtime.Busy;
 
-        /// <summary>Frames until nothing waits or maxSeconds of game time have passed.</summary>
-        public static void RunUntilIdle(float maxSeconds = 10f) => throw new NotImplementedException();
+        /// <summary>At least one frame, then frames until nothing waits or maxSeconds (unscaled) have passed.</summary>
+        public static void RunUntilIdle(float maxSeconds = 10f)
+        {
+            int frames = (int)Math.Ceiling(maxSeconds * 60);
+            do { Frame(); } while (--frames > 0 && Busy);
+        }
 
-        /// <summary>Frames for that much game time.</summary>
-        public static void Wait(float seconds) => throw new NotImplementedException();
+        /// <summary>Frames for that much time (unscaled: 60 frames a second).</summary>
+        public static void Wait(float seconds)
+        {
+            for (int n = (int)Math.Round(seconds * 60); n > 0; n--) Frame();
+        }
 
         /// <summary>Root objects of every loaded scene, DontDestroyOnLoad ones first.</summary>
-        public static IEnumerable<GameObject> RootObjects() => throw new NotImplementedException();
+        public static IEnumerable<GameObject> RootObjects() =>
+            Runtime.Roots(Runtime.DontDestroy).Concat(Runtime.Active != null ? Runtime.Roots(Runtime.Active) : Enumerable.Empty<GameObject>()).ToList();
 
-        /// <summary>A key pressed for the next frame (Input.GetKeyDown/GetKey).</summary>
-        public static void PressKey(KeyCode key) => throw new NotImplementedException();
+        /// <summary>The components on an object, its RectTransform first.</summary>
+        public static IEnumerable<Component> ComponentsOf(GameObject go) => go.m_Components.Where(c => !c.m_Destroyed).ToList();
+
+        /// <summary>A key pressed for the next frame (Input.GetKeyDown/GetKey), released on the frame after (GetKeyUp).</summary>
+        public static void PressKey(KeyCode key) => Input.Press(key);
 
         /// <summary>A touch on this object for the next frame: Input.GetMouseButtonDown(0), then GetMouseButtonUp(0) on the frame after;
-        /// Input.mousePosition and touches point at it; Physics.Raycast / Physics2D.Raycast from any camera hit its collider (or the object itself).</summary>
-        public static void Touch(GameObject target) => throw new NotImplementedException();
+        /// Input.mousePosition and touches point at it; Physics.Raycast from any camera hits its collider (or the object itself).</summary>
+        public static void Touch(GameObject target) => Input.Touch(target);
+
+        /// <summary>A GameObject that lives in no scene, as a prefab asset: no lifecycle, not among RootObjects;
+        /// Instantiate makes live copies; Resources.Load finds it by this name (a path, or its last segment).</summary>
+        public static GameObject Prefab(string name) => Runtime.NewPrefab(name, name.Substring(name.LastIndexOf('/') + 1));
+
+        /// <summary>Whenever this object (or a clone of it) becomes active, it switches itself off after that much game time, as a short blank clip would.</summary>
+        public static void OneShot(GameObject go, float seconds = 0.3f) => Runtime.OneShot(go, seconds);
+
+        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause on every active script.</summary>
+        public static void Pause(bool paused) => Runtime.Broadcast("OnApplicationPause", paused);
 
         internal static void OnUrlOpened(string url) => UrlOpened?.Invoke(url);
     }

@@ -61,7 +61,7 @@ public class EvolutionDialog : MonoBehaviour {
                 normalEvoDialog.gameObject.SetActive( false ) ;
             } else {
                 normalEvoDialog.gameObject.SetActive( true ) ;
-                MstUnit evoUnit = EvolutionController.GetEvolutionUnit( userUnitDto, mstUnit, true ) ;
+                UserUnitDto evoUnit = EvolutionController.GetEvolutionUnit( userUnitDto, mstUnit, true ) ;
                 normalEvoDialog.SetInfo( evoUnit ) ;
             }
         }
@@ -93,7 +93,7 @@ public class EvolutionDialog : MonoBehaviour {
                 itanEvoDialog.gameObject.SetActive( false ) ;
             } else {
                 itanEvoDialog.gameObject.SetActive( true ) ;
-                MstUnit evoUnit = EvolutionController.GetEvolutionUnit( userUnitDto, mstUnit, false ) ;
+                UserUnitDto evoUnit = EvolutionController.GetEvolutionUnit( userUnitDto, mstUnit, false ) ;
                 itanEvoDialog.SetInfo( evoUnit ) ;
             }
         }

@@ -407,7 +407,7 @@ public class UnitManager
         AddStatusEffect(StatusEffectCategory.HpLimitUp, Infinite, -1);
     }
 
-    public void HpRecover(float percent, bool nowAnimation)
+    public void HpRecover(float percent, bool nowAnimation = false)
     {
         var recoverValue = Mathf.CeilToInt(hpMax / 100.0f * percent);
         hp += recoverValue;
@@ -436,7 +436,7 @@ public class UnitManager
         }
     }
     //アタック時のマス効果ダメージ割り当て
-    public void SetDamage(float pursueDamagePercent, List<UnitManager> battleUnitList)
+    public void SetDamage(float pursueDamagePercent, List<UnitManager> battleUnitList = null)
     {
         MassEffect massEffect = null;
         for (int i = 0, max = attackMassEffectList.Count; i < max; i++)
@@ -475,7 +475,7 @@ public class UnitManager
         boardItem.Dead();
     }
 
-    public void AddStatusEffect(StatusEffectCategory category, int turn, int power, Action<bool> result = null)
+    public void AddStatusEffect(StatusEffectCategory category, int turn, int power = 0, Action<bool> result = null)
     {
         bool success = true;
         bool isBad = CheckIsBad(category);

@@ -35,7 +35,7 @@ public class SpriteLoader : IAssetBundleLoadEvent
     void Load(string spriteName)
     {
         SpriteName = spriteName;
-        AssetBundleLoaderManager.LoadAssetBundleFromCacheOrDownload(this, SaveData.AssetBundle + spriteName);
+        AssetBundleLoaderManager.LoadAssetBundleFromCacheOrDownload(this, SaveData.AssetBundle + spriteName, 1);
     }
 
     public void OnStart(AssetBundleLoader assetBundleLoader) { }

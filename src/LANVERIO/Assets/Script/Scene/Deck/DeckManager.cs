@@ -455,7 +455,7 @@ public class DeckManager : MonoBehaviour
             node.gameObject.SetActive(true);
             i++;
         }
-        if (deckSortManager.deckSortType == DeckSortManager.DeckSortType.orderBy)
+        if (deckSortManager.deckSortType == DeckSortManager.DeckSortType.id)
         {
             sortList.Sort((a, b) =>
             {

@@ -1,0 +1,36 @@
+// Stands in for the Unity player: `Player --server URL --data DIR`, then one command a line on standard input.
+using System;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string server = "http://127.0.0.1:5080/", data = "playerdata";
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--server" && i + 1 < args.Length) server = args[++i];
+                else if (args[i] == "--data" && i + 1 < args.Length) data = args[++i];
+                else
+                {
+                    Console.Error.WriteLine("usage: Player [--server URL] [--data DIR]");
+                    return 2;
+                }
+            }
+            bool echo = Console.IsInputRedirected;
+            using (var host = PlayerHost.Start(server, data))
+            {
+                Console.Write(host.TakeOutput());
+                string line;
+                while (!host.Stopped && (line = Console.ReadLine()) != null)
+                {
+                    if (line.Trim().Length == 0) continue;
+                    if (echo) Console.WriteLine("> " + line.Trim());
+                    Console.Write(host.Run(line));
+                }
+            }
+            return 0;
+        }
+    }
+}
