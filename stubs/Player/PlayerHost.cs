@@ -49,6 +49,7 @@ namespace Player
                 Engine.UrlOpened += host.OnUrlOpened;
                 JALNEDOR.Url.Server = server;
                 Engine.SetScenes(Scenes.SceneList.All);
+                Engine.StartsClosed = c => c is DialogOpenClose;
                 host.Guard(() =>
                 {
                     Engine.Start(typeof(MainManager).Assembly);

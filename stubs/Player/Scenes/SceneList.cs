@@ -10,6 +10,19 @@ namespace Player.Scenes
         {
             BootScene.Spec,
             TitleScene.Spec,
+            HomeScene.Spec,
+            DeckScene.Spec,
+            EventScene.Spec,
+            ShopScene.Spec,
+            GachaScene.Spec,
+            GachaEffectScene.Spec,
+            GameScene.Spec,
+            OpeningScene.Spec,
+            AssetBundleSampleScene.Spec,
+            AssetBundleManagerSampleScene.Spec,
+            AssetBundleAudioSampleScene.Spec,
+            SamplesScene.Spec,
+            UIObjeCheckScene.Spec,
         };
     }
 }

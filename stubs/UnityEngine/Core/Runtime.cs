@@ -681,6 +681,7 @@ namespace UnityEngine
                 {
                     if (ft.IsAbstract) return null;
                     var c = AddInternal(NewChild(owner, name), ft);
+                    if (Engine.StartsClosed != null && Engine.StartsClosed(c)) c.m_GameObject.SetActive(false);
                     if (depth + 1 < 3) Fill(c, depth + 1);
                     foreach (var x in c.m_GameObject.m_Components) x.m_Filled = true;
                     return c;

@@ -28,6 +28,9 @@ namespace UnityEngine.StandIn
         /// <summary>Addresses opened through Application.OpenURL, in order (the Player prints each).</summary>
         public static event Action<string> UrlOpened;
 
+        /// <summary>Which placeholder components start switched off (the Player: a dialog starts closed).</summary>
+        public static Func<Component, bool> StartsClosed;
+
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
 
