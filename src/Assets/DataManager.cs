@@ -146,7 +146,7 @@ public static class DataManager
           // 指定したidをすでに所持しているなら更新する
           if (addList[i].id == UserUnit[j].id)
           {
-            UserUnitDto dto = new UserUnitDto();
+            UserUnitDto dto = UserUnit[j];
             dto.id = list.id;
             dto.unitId = list.unitId;
             dto.level = list.level;

@@ -7,7 +7,8 @@ public class IncentiveSample : JALNEDOR.IncentiveController
 	private void Start()
 	{
 		//インセンティブジャッジのしかた①
-		this._incentive = new JALNEDOR.Incentive(this.Success, this.Failure);
+		JALNEDOR.Incentive.SetDefaultIncentive(this.Success, this.Failure);
+		this._incentive = JALNEDOR.Incentive.DefaultIncentive;
 	}
 
 	private void Success(JALNEDOR.IncentiveJson incentiveJson)

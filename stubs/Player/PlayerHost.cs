@@ -74,8 +74,15 @@ namespace Player
             foreach (var t in types)
                 foreach (var f in t.GetFields(flags).Where(f => !f.IsLiteral && !f.IsInitOnly))
                     f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            foreach (var t in types)
-                t.TypeInitializer?.Invoke(null, null);
+            // a static constructor invoked through reflection does not run again once it has run: call it from IL
+            foreach (var t in types.Where(t => t.TypeInitializer != null))
+            {
+                var rerun = new System.Reflection.Emit.DynamicMethod("cctor", null, System.Type.EmptyTypes, t.Module, true);
+                var il = rerun.GetILGenerator();
+                il.Emit(System.Reflection.Emit.OpCodes.Call, t.TypeInitializer);
+                il.Emit(System.Reflection.Emit.OpCodes.Ret);
+                rerun.Invoke(null, null);
+            }
         }
 
         /// <summary>What the game printed since the last call (addresses opened, errors).</summary>
@@ -104,7 +111,17 @@ namespace Player
                         if (!float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out float seconds)) throw new PlayerError("wait SECONDS");
                         Engine.Wait(seconds);
                         break;
-                    case "tap": Tap(Find(Unquote(rest))); Settle(); break;
+                    case "tap": Taps(rest); Settle(); break;
+                    case "hold":
+                    {
+                        // a long press: the pointer stays down that long (1 s when not given) before it is lifted
+                        var a = rest.StartsWith("\"") || rest.Contains(' ') ? SplitFirst(rest) : new[] { rest, "" };
+                        float held = 1f;
+                        if (a[1].Length > 0 && !float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out held)) throw new PlayerError("hold PATH [SECONDS]");
+                        Tap(Find(a[0]), held);
+                        Settle();
+                        break;
+                    }
                     case "call": Call(rest); Settle(); break;
                     case "type": { var a = SplitFirst(rest); Type(Find(a[0]), a[1]); Settle(); break; }
                     case "drag": { var a = SplitFirst(rest); Drag(Find(a[0]), Find(Unquote(a[1]))); Settle(); break; }
@@ -250,8 +267,12 @@ namespace Player
         {
             sb.Append(' ', depth * 2).Append(go.name).Append(Shows(go)).Append('\n');
             foreach (var child in Children(go))
-                if (child.activeSelf) ShowTree(sb, child, depth + 1);
+                if (child.activeSelf && !IdleSound(child)) ShowTree(sb, child, depth + 1);
         }
+
+        /// <summary>A leaf object that only carries a sound source playing nothing (as SoundManager's SE sources): nothing to show.</summary>
+        static bool IdleSound(GameObject go) => go.transform.childCount == 0 && go.GetComponent<AudioSource>() is AudioSource a && !a.isPlaying
+            && go.GetComponents<Component>().All(c => c is Transform || c is AudioSource);
 
         static string Shows(GameObject go)
         {
@@ -263,14 +284,25 @@ namespace Player
                 {
                     case Text t: sb.Append(" \"").Append(Short(t.text)).Append('"'); break;
                     case Image i when i.sprite != null: sb.Append(" [").Append(i.sprite.name).Append(']'); break;
-                    case SpriteRenderer r when r.sprite != null: sb.Append(" [").Append(r.sprite.name).Append(']'); break;
+                    case SpriteRenderer r when r.sprite != null && r.enabled: sb.Append(" [").Append(r.sprite.name).Append(Tint(r.color)).Append(']'); break;
                     case Button btn: sb.Append(btn.interactable ? " (button)" : " (button disabled)"); break;
                     case Toggle tg: sb.Append(tg.isOn ? " (on)" : " (off)"); break;
                     case InputField f: sb.Append(" (input \"").Append(Short(f.text)).Append("\")"); break;
+                    case Camera cam when cam.rect.x != 0 || cam.rect.y != 0 || cam.rect.width != 1 || cam.rect.height != 1:
+                        sb.Append(" (viewport ").Append(cam.rect.ToString().Trim('(', ')')).Append(')');
+                        break;
+                    case AudioSource a when a.isPlaying:
+                        sb.Append(" (plays ").Append(a.clip.name).Append(a.mute ? ", muted" : "")
+                          .Append(a.volume != 1f ? ", volume " + a.volume.ToString(CultureInfo.InvariantCulture) : "").Append(')');
+                        break;
                 }
             }
             return sb.ToString();
         }
+
+        /// <summary>A sprite's tint as a word (none when white), as the player sees the board's colours.</summary>
+        static string Tint(Color c) =>
+            c.r > .9f && c.g > .9f && c.b > .9f ? "" : c.b > c.r && c.b > c.g ? ", blue" : c.r > c.g + .3f ? ", red" : c.g > c.r + .3f ? ", green" : c.r > .6f && c.g > .6f ? ", yellow" : ", gray";
 
         static string Short(string s)
         {
@@ -283,7 +315,7 @@ namespace Player
         static PointerEventData Pointer(GameObject at)
         {
             var p = at.transform.position;
-            var data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y) };
+            var data = new PointerEventData(EventSystem.current) { position = new Vector2(p.x, p.y), pressPosition = new Vector2(p.x, p.y) };
             data.pointerCurrentRaycast = new RaycastResult { gameObject = at };
             return data;
         }
@@ -301,9 +333,34 @@ namespace Player
             (c is Button || c is IPointerClickHandler || c is IPointerDownHandler || c is IPointerUpHandler)
             && (!(c is Behaviour b) || b.isActiveAndEnabled));
 
+        static GameObject TapHandler(GameObject go)
+        {
+            var t = go.transform;
+            while (t != null && !TakesTaps(t.gameObject)) t = t.parent;
+            return t?.gameObject;
+        }
+
+        /// <summary>tap PATH [N]: N taps in quick succession (2: a double tap); on the screen (no handler up the tree)
+        /// the finger stays down on the last one until the next touch, as a double tap and hold.</summary>
+        void Taps(string rest)
+        {
+            int times = 1, sp = rest.LastIndexOf(' ');
+            if (sp > 0 && int.TryParse(rest.Substring(sp + 1), out int n) && n > 1 && n < 10) (times, rest) = (n, rest.Substring(0, sp));
+            var target = Find(Unquote(rest));
+            Engine.Touch(null);  // a finger left down lifts first
+            for (int i = 1; i < times; i++)
+            {
+                Tap(target);
+                Engine.Frame();
+                Engine.Frame();
+            }
+            if (times > 1 && TapHandler(target) == null) Engine.Touch(target, true);
+            else Tap(target);
+        }
+
         /// <summary>A tap on the object or its nearest parent that takes taps: its pointer down/up/click handlers and its Button's
         /// onClick (once); with none up the tree, a screen touch on the object.</summary>
-        void Tap(GameObject target)
+        void Tap(GameObject target, float held = 0f)
         {
             var handler = target.transform;
             while (handler != null && !TakesTaps(handler.gameObject)) handler = handler.parent;
@@ -317,6 +374,7 @@ namespace Player
             var data = Pointer(go);
             data.pointerPress = go;
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+            if (held > 0f) Engine.Wait(held);
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
             // a Button that is itself a click handler invokes onClick there (as Unity's does); else it is invoked here
             ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
@@ -334,17 +392,19 @@ namespace Player
             field.onEndEdit.Invoke(field.text);
         }
 
-        /// <summary>A drag from source onto target through their drag/drop handlers; with none, a touch on each.</summary>
+        /// <summary>A drag from source onto target through their drag/drop handlers; with none, a screen drag from one to the other.</summary>
         static void Drag(GameObject source, GameObject target)
         {
             var dragger = Handler<IBeginDragHandler>(source) ?? Handler<IDragHandler>(source) ?? Handler<IEndDragHandler>(source);
             var dropper = Handler<IDropHandler>(target);
             if (dragger == null && dropper == null)
             {
-                Engine.Touch(source);
-                Engine.Frame();
-                Engine.Frame();
-                Engine.Touch(target);
+                // the finger pressed on source (its pointer down), held while moving onto target, lifted there (its pointer up)
+                var press = TapHandler(source);
+                if (press != null) ExecuteEvents.Execute(press, Pointer(press), ExecuteEvents.pointerDownHandler);
+                Engine.Drag(source, target);
+                for (int i = 0; i < 3; i++) Engine.Frame();
+                if (press != null) ExecuteEvents.Execute(press, Pointer(press), ExecuteEvents.pointerUpHandler);
                 return;
             }
             var data = Pointer(source);

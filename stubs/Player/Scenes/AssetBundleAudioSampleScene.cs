@@ -12,7 +12,22 @@ namespace Player.Scenes
 
         static void Build()
         {
-            Obj("AssetBundleAudioSample");
+            var sample = Obj<AssetBundleAudioSample>("AssetBundleAudioSample");
+            AssetBundleSampleScene.Counters(sample, sample.gameObject);
+            Controller("Bgm", "bgm_quest", true);
+            Controller("Se", "attack", false);
+        }
+
+        /// <summary>A button playing one clip of the "sound" bundle (the Inspector's bundle name starts with "/": the sample's Url has no trailing one).</summary>
+        static void Controller(string name, string clip, bool bgm)
+        {
+            var go = Obj(name);
+            go.AddComponent<Button>();
+            var c = go.AddComponent<AssetBundleAudioControllerSample>();
+            c.Reset(); // what the editor does when the component is added: the AudioSource (not played on awake) and the Button
+            Set(c, "_assetBundleName", "/sound");
+            Set(c, "_fileName", clip);
+            Set(c, "_bgm", bgm);
         }
     }
 }

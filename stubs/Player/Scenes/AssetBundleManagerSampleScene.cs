@@ -12,7 +12,9 @@ namespace Player.Scenes
 
         static void Build()
         {
-            Obj("AssetBundleManagerSample");
+            var sample = Obj<AssetBundleManagerSample>("AssetBundleManagerSample");
+            AssetBundleSampleScene.Counters(sample, sample.gameObject);
+            Set(sample, "_icon", Obj<Image>("Icon", Obj("Icons", sample.gameObject), false));
         }
     }
 }

@@ -12,7 +12,16 @@ namespace Player.Scenes
 
         static void Build()
         {
-            Obj("AssetBundleSample");
+            var sample = Obj<AssetBundleSample>("AssetBundleSample");
+            Counters(sample, sample.gameObject);
+            Set(sample, "_icon", Obj<Image>("Icon", Obj("Icons", sample.gameObject), false));
+        }
+
+        /// <summary>The six counter texts the samples write (Success, Failure, Current, All, Progress, Time).</summary>
+        internal static void Counters(Component sample, GameObject parent)
+        {
+            foreach (var name in new[] { "Success", "Failure", "Current", "All", "Progress", "Time" })
+                Set(sample, "_" + name.ToLower(), Obj<Text>(name, parent));
         }
     }
 }

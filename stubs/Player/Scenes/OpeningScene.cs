@@ -12,7 +12,16 @@ namespace Player.Scenes
 
         static void Build()
         {
-            Obj("Opening");
+            var opening = Obj<OpeningManager>("Opening");
+            var go = opening.gameObject;
+            // the story text whose animation ends in OpeningManager.MojiAnimationFinish (an animation event)
+            Obj<Text>("Story", go).text = "戦国の世、陣取り合戦が始まる…";
+            var reward = Obj<DialogOpenClose>("RewardDialog", go, false);
+            Set(opening, "rewardDialog", reward);
+            Set(opening, "coinText", new[] { Obj<Text>("Coin", reward.gameObject) });
+            Set(opening, "diamondText", new[] { Obj<Text>("Diamond", reward.gameObject) });
+            Set(opening, "ticketText", new[] { Obj<Text>("Ticket", reward.gameObject) });
+            Button("Start", reward.gameObject, opening.OpeningFinish);
         }
     }
 }

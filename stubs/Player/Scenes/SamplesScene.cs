@@ -1,5 +1,9 @@
-// Stands in for the "Samples" scene (build index 13): the incentive, general, referrer and user samples.
+// Stands in for the "Samples" scene (build index 13): the incentive, general, referrer and user samples, the feedback mail form,
+// the version text, a camera fitted by AdjustAspect and an animation event relay.
+using System.Collections.Generic;
+using JALNEDOR;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using static Player.Scenes.SceneKit;
@@ -12,7 +16,60 @@ namespace Player.Scenes
 
         static void Build()
         {
-            Obj("Samples");
+            var root = Obj("Samples");
+            var camera = Obj<Camera>("Main Camera", root);
+            camera.gameObject.AddComponent<AdjustAspect>().target = camera;
+            var version = Obj<Text>("Version", root);
+            Set(version.gameObject.AddComponent<VersionText>(), "text", version);
+
+            var incentive = Obj<IncentiveSample>("Incentive", root);
+            Set(incentive, "_spot", 1);
+            var dialog = Obj<IncentiveDialog>("Dialog", incentive.gameObject, false);
+            dialog.title = Obj<Text>("Title", dialog.gameObject);
+            dialog.message = Obj<Text>("Message", dialog.gameObject);
+            Button("Open", dialog.gameObject, incentive.OpenUrl);
+            Button("Yes", dialog.gameObject, incentive.Yes);
+            Set(incentive, "_incentiveEventList", new List<IncentiveEventBase> { dialog });
+
+            var general = Obj<GeneralSample>("General", root);
+            general.gameObject.AddComponent<GeneralController>();
+            Obj<UserSample>("User", root);
+            Obj<ReferrerSample>("Referrer", root);
+
+            var feedback = Obj<FeedBackManager>("FeedBack", root);
+            Set(feedback, "mailObject", feedback.gameObject);
+            var dropdown = Obj<Dropdown>("Category", feedback.gameObject);
+            dropdown.captionText = Obj<Text>("Label", dropdown.gameObject);
+            dropdown.onValueChanged.AddListener(_ => feedback.DropDownChange());
+            Set(feedback, "dropdown", dropdown);
+            var gmail = Obj<InputField>("Gmail", feedback.gameObject);
+            Set(feedback, "gmailInputField", gmail);
+            Set(feedback, "defaultLabel", Obj<Text>("Placeholder", gmail.gameObject));
+            Set(feedback, "errorLabel", Obj<Text>("Error", feedback.gameObject));
+            Set(feedback, "textInputField", Obj<InputField>("Text", feedback.gameObject));
+            Button("Send", feedback.gameObject, feedback.OpenMailer);
+
+            var effect = Obj<AnimationEventCaller>("Effect", root);
+            var flash = Obj<Image>("Flash", effect.gameObject);
+            var ended = new UnityEvent();
+            ended.AddListener(() => flash.gameObject.SetActive(false));
+            Set(effect, "aniEvent", ended);
+        }
+    }
+
+    /// <summary>The scene's campaign dialog, an IIncentiveEvent listener of the IncentiveSample
+    /// (IncentiveEventBase is a base for a game's own dialogs: src holds none).</summary>
+    public sealed class IncentiveDialog : IncentiveEventBase
+    {
+        public Text title, message;
+
+        public override void OnJudge(bool judge, IncentiveController incentiveController)
+        {
+            base.OnJudge(judge, incentiveController);
+            gameObject.SetActive(judge);
+            if (!judge) return;
+            title.text = incentiveController.IncentiveDto.title;
+            message.text = incentiveController.IncentiveDto.message;
         }
     }
 }

@@ -139,22 +139,27 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { m_Name = state };
     }
 
-    /// <summary>The Java bridge exists only on an Android device: here each use throws, as off-device.</summary>
+    /// <summary>The Java bridge exists only on an Android device: here each use throws, as off-device,
+    /// except the static calls of a Java class a test stands in for (Engine.JavaClasses).</summary>
     public class AndroidJavaObject : IDisposable
     {
+        internal Func<string, object[], object> m_Static;
         public AndroidJavaObject(string className, params object[] args) => throw Off(className);
         internal AndroidJavaObject() { }
         internal static Exception Off(string what) => new Exception("AndroidJavaObject/AndroidJavaClass is only available on an Android device: " + what);
         public T Call<T>(string methodName, params object[] args) => throw Off(methodName);
         public void Call(string methodName, params object[] args) => throw Off(methodName);
-        public T CallStatic<T>(string methodName, params object[] args) => throw Off(methodName);
-        public void CallStatic(string methodName, params object[] args) => throw Off(methodName);
+        public T CallStatic<T>(string methodName, params object[] args) => m_Static != null ? (T)m_Static(methodName, args) : throw Off(methodName);
+        public void CallStatic(string methodName, params object[] args) => _ = m_Static != null ? m_Static(methodName, args) : throw Off(methodName);
         public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) => throw Off(className);
+        public AndroidJavaClass(string className)
+        {
+            if (!StandIn.Engine.JavaClasses.TryGetValue(className, out m_Static)) throw Off(className);
+        }
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }

@@ -163,7 +163,7 @@ namespace UnityEngine
             if (Building > 0) { PendingFill.Add(c); return c; }
             if (go.m_Scene != null)
             {
-                Fill(c, 0);
+                c.m_Filled = true;  // added by code at run time: its fields stay null, as in Unity
                 Refresh(go);
                 if (c is MonoBehaviour mb && go.m_LiveActive) AwakeAndEnable(mb);
             }
@@ -616,6 +616,13 @@ namespace UnityEngine
             foreach (var x in d.GetInvocationList())
             {
                 var nx = x;
+                // a lambda stands for an Inspector call with an argument: its captured objects are retargeted too
+                if (x.Target != null && !map.ContainsKey(x.Target) && x.Target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+                {
+                    var closure = RuntimeHelpers.GetUninitializedObject(x.Target.GetType());
+                    map[x.Target] = closure;
+                    CopyFields(x.Target, closure, map);
+                }
                 if (x.Target != null && map.TryGetValue(x.Target, out var nt)) nx = Delegate.CreateDelegate(x.GetType(), nt, x.Method);
                 result = Delegate.Combine(result, nx);
             }

@@ -56,7 +56,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        static GameObject s_Pending, s_Target;
+        static GameObject s_Pending, s_PendingTo, s_Target, s_To;
+        static bool s_PendingHold, s_Hold;
         static TouchPhase? s_Phase;
         static Vector3 s_Mouse;
         static readonly HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>(), s_Down = new HashSet<KeyCode>(), s_Up = new HashSet<KeyCode>();
@@ -70,7 +71,7 @@ namespace UnityEngine
             return new Touch { fingerId = 0, position = s_Mouse, phase = s_Phase.Value, tapCount = 1 };
         }
         public static bool GetMouseButtonDown(int button) => button == 0 && s_Phase == TouchPhase.Began;
-        public static bool GetMouseButton(int button) => button == 0 && (s_Phase == TouchPhase.Began || s_Phase == TouchPhase.Stationary);
+        public static bool GetMouseButton(int button) => button == 0 && s_Phase != null && s_Phase != TouchPhase.Ended;
         public static bool GetMouseButtonUp(int button) => button == 0 && s_Phase == TouchPhase.Ended;
         public static bool GetKeyDown(KeyCode key) => s_Down.Contains(key);
         public static bool GetKey(KeyCode key) => s_Down.Contains(key);
@@ -79,32 +80,48 @@ namespace UnityEngine
         /// <summary>The object the current touch is on (Physics.Raycast hits it).</summary>
         internal static GameObject Target => s_Phase != null ? s_Target : null;
 
-        internal static void Touch(GameObject target) => s_Pending = target;
+        /// <summary>The next touch: down on target, moved onto to (when given), lifted; a held one lifts when the next touch comes.</summary>
+        internal static void Touch(GameObject target, GameObject to = null, bool hold = false)
+        {
+            s_Pending = target; s_PendingTo = to; s_PendingHold = hold; s_Hold = false;
+        }
         internal static void Press(KeyCode key) => s_PendingKeys.Add(key);
 
         internal static void BeginFrame()
         {
             s_Up.Clear(); s_Up.UnionWith(s_Down); s_Down.Clear();
             s_Down.UnionWith(s_PendingKeys); s_PendingKeys.Clear();
-            if (s_Phase == TouchPhase.Began) s_Phase = TouchPhase.Ended;
+            if (s_Phase == TouchPhase.Began && s_To != null) { s_Phase = TouchPhase.Moved; Aim(s_To); s_To = null; }
             else if (s_Phase == TouchPhase.Ended) { s_Phase = null; s_Target = null; }
+            else if (s_Phase != null) s_Phase = s_Hold ? TouchPhase.Stationary : TouchPhase.Ended;
             if (s_Phase == null && s_Pending != null)
             {
-                s_Target = s_Pending; s_Pending = null; s_Phase = TouchPhase.Began;
-                var cam = Camera.main;
-                var p = s_Target ? s_Target.transform.position : Vector3.zero;
-                s_Mouse = cam != null ? cam.WorldToScreenPoint(p) : p;
-                s_Mouse.z = 0;
+                Aim(s_Pending); s_To = s_PendingTo; s_Hold = s_PendingHold;
+                s_Pending = s_PendingTo = null; s_Phase = TouchPhase.Began;
             }
         }
 
-        internal static void Reset() { s_Pending = s_Target = null; s_Phase = null; s_Mouse = Vector3.zero; s_PendingKeys.Clear(); s_Down.Clear(); s_Up.Clear(); multiTouchEnabled = true; }
+        static void Aim(GameObject target)
+        {
+            s_Target = target;
+            var cam = Camera.main;
+            var p = s_Target ? s_Target.transform.position : Vector3.zero;
+            s_Mouse = cam != null ? cam.WorldToScreenPoint(p) : p;
+            s_Mouse.z = 0;
+        }
+
+        internal static void Reset()
+        {
+            s_Pending = s_PendingTo = s_Target = s_To = null; s_PendingHold = s_Hold = false; s_Phase = null; s_Mouse = Vector3.zero;
+            s_PendingKeys.Clear(); s_Down.Clear(); s_Up.Clear(); multiTouchEnabled = true;
+        }
     }
 
     public static class Screen
     {
-        public static int width => 1080;
-        public static int height => 1920;
+        internal static int s_Width = 1080, s_Height = 1920;
+        public static int width => s_Width;
+        public static int height => s_Height;
         public static float dpi => 420f;
     }
 

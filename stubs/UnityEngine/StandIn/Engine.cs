@@ -25,6 +25,9 @@ namespace UnityEngine.StandIn
         /// <summary>host (as the code names it, e.g. "203.0.113.10") -> host:port on this machine, used by WWW.</summary>
         public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>();
 
+        /// <summary>Java class name -> its static methods (name, args -> result), for a test's phone that has that Java class (Reset clears them).</summary>
+        public static readonly Dictionary<string, Func<string, object[], object>> JavaClasses = new Dictionary<string, Func<string, object[], object>>();
+
         /// <summary>Addresses opened through Application.OpenURL, in order (the Player prints each).</summary>
         public static event Action<string> UrlOpened;
 
@@ -63,11 +66,16 @@ namespace UnityEngine.StandIn
             PlayerPrefs.Reset();
             Resources.Reset();
             HostMap.Clear();
+            JavaClasses.Clear();
+            ScreenSize(1080, 1920);
             QuitRequested = false;
             Exceptions.Clear();
             RequestsInFlight = 0;
             Resetting?.Invoke();
         }
+
+        /// <summary>The phone's screen in pixels (1080x1920 after Reset); a Camera made after this takes its aspect.</summary>
+        public static void ScreenSize(int width, int height) { Screen.s_Width = width; Screen.s_Height = height; }
 
         public static void SetScenes(IEnumerable<SceneSpec> scenes)
         {
@@ -136,8 +144,12 @@ namespace UnityEngine.StandIn
         public static void PressKey(KeyCode key) => Input.Press(key);
 
         /// <summary>A touch on this object for the next frame: Input.GetMouseButtonDown(0), then GetMouseButtonUp(0) on the frame after;
-        /// Input.mousePosition and touches point at it; Physics.Raycast from any camera hits its collider (or the object itself).</summary>
-        public static void Touch(GameObject target) => Input.Touch(target);
+        /// Input.mousePosition and touches point at it; Physics.Raycast from any camera hits its collider (or the object itself).
+        /// hold: the finger stays down (GetMouseButton(0)) until the next Touch or Drag; a null target only lifts a finger left down.</summary>
+        public static void Touch(GameObject target, bool hold = false) => Input.Touch(target, null, hold);
+
+        /// <summary>A finger pressed on from (GetMouseButtonDown), moved onto to while held (GetMouseButton) and lifted there (GetMouseButtonUp): three frames.</summary>
+        public static void Drag(GameObject from, GameObject to) => Input.Touch(from, to);
 
         /// <summary>A GameObject that lives in no scene, as a prefab asset: no lifecycle, not among RootObjects;
         /// Instantiate makes live copies; Resources.Load finds it by this name (a path, or its last segment).</summary>

@@ -86,7 +86,8 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    /// <summary>A tap opens the list ("Dropdown List", a Toggle "Item i: text" per option); a tap on an item picks it and closes the list.</summary>
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [Serializable]
         public class OptionData
@@ -123,6 +124,24 @@ namespace UnityEngine.UI
         public void RefreshShownValue()
         {
             if (m_CaptionText != null) m_CaptionText.text = m_Options.Count > 0 ? m_Options[Mathf.Clamp(m_Value, 0, m_Options.Count - 1)].text : string.Empty;
+        }
+
+        GameObject m_List;
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable() || m_List) return;
+            m_List = new GameObject("Dropdown List");
+            m_List.transform.SetParent(transform, false);
+            for (int i = 0; i < m_Options.Count; i++)
+            {
+                int n = i;
+                var item = new GameObject("Item " + i + ": " + m_Options[i].text);
+                item.transform.SetParent(m_List.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = i == m_Value;
+                toggle.onValueChanged.AddListener(_ => { value = n; Destroy(m_List); });
+            }
         }
 
         public void AddOptions(List<string> options)

@@ -353,7 +353,7 @@ public class DeckManager : MonoBehaviour
         var chengeDragUnitId = chengeDropNode.userUnitDto.id;
         for (int i = 0; i < deckNodeList[nowDeckPage].Count; i++)
         {
-            if (value && errorFilter)
+            if (value && errorFilter && i < deckList[nowDeckPage].Count)
             {
                 var checkList = new List<int>(deckList[nowDeckPage]);
                 checkList[i] = chengeDragUnitId;

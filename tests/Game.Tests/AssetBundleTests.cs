@@ -1,0 +1,131 @@
+using GameServer;
+using JALNEDOR.AssetBundle;
+using Player.Scenes;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class AssetBundleTests
+    {
+        const string Image1 = "http://203.0.113.10/Test/Android/image1";
+
+        /// <summary>A sprite controller as a project would write one (src has none).</summary>
+        public class PieceSprite : AssetBundleSpriteControllerBase
+        {
+            public override string Url => "http://203.0.113.10/Test/Android/";
+        }
+
+        sealed class Listener : IAssetBundleLoadEvent
+        {
+            public string Error;
+            public void OnStart(AssetBundleLoader loader) { }
+            public void OnStop(AssetBundleLoader loader) { }
+            public void OnLoading(AssetBundleLoader loader, float current, float delta, float time) { }
+            public void OnSuccess(AssetBundleLoader loader) => Error = "";
+            public void OnFailure(AssetBundleLoader loader, string error) => Error = error;
+        }
+
+        static string Settled(GameRun run)
+        {
+            Engine.RunUntilIdle();
+            return run.Player.Show();
+        }
+
+        static T New<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+
+        [Fact]
+        public void UnitPicturesComeFromTheirOwnBundleDownloadedOnceAndAMissingOneShowsEmpty()
+        {
+            using var run = GameRun.Start();
+            run.Run("scene AssetBundleSample");
+            var board = New<Image>("Board");
+            var piece = New<SpriteRenderer>("Piece");
+            UnitManager.GetBoardSprite(3, board);
+            UnitManager.GetBoardSprite(3, piece); // joins the download already running
+            UnitManager.GetDeckIconSprite(3, New<Image>("DeckIcon"));
+            UnitManager.GetCutInSprite(999, New<Image>("Missing"));
+            var screen = Settled(run);
+            Assert.Contains("Board [chara_piece_3]", screen);
+            Assert.Contains("Piece [chara_piece_3]", screen);
+            Assert.Contains("DeckIcon [chara_deckicon_3]", screen);
+            Assert.Contains("Missing [empty]", screen);
+            Assert.Same(board.sprite, piece.sprite);
+
+            var later = New<Image>("Later");
+            UnitManager.GetBoardSprite(3, later); // from the cache, with no frame run
+            Assert.Same(board.sprite, later.sprite);
+        }
+
+        [Fact]
+        public void TheImageSamplesShowTheBundlesSpritesAsIcons()
+        {
+            using var run = GameRun.Start();
+            var screen = run.Run("scene AssetBundleSample", "show");
+            Assert.Contains("Success \"Success : 1\"", screen);
+            Assert.Contains("    Monster3 [Monster3]", screen);
+
+            screen = run.Run("scene AssetBundleManagerSample", "show");
+            foreach (var text in new[] { "Success : 1", "Failure : 0", "Current : 1", "All : 1", "Progress : 1" })
+                Assert.Contains(text, screen);
+            foreach (var icon in new[] { "Wall", "hamster_3_16", "hamster_5_23", "hamster_1_7", "hamster_1_8", "Monster1", "Monster2", "Monster3" })
+                Assert.Contains("    " + icon + " [" + icon + "]", screen);
+        }
+
+        [Fact]
+        public void TheAudioSamplePlaysClipsFromTheSoundBundleWithMuteAndVolumeKeptOverARestart()
+        {
+            using var run = GameRun.Start();
+            Assert.Contains("Success : 1", run.Run("scene AssetBundleAudioSample", "show"));
+            run.Run("tap Bgm", "call AssetBundleAudioControllerBase.set_MuteBgm true", "call AssetBundleAudioControllerBase.set_VolumeSe 0.5");
+            var bgm = run.Player.Find("Bgm").GetComponent<AudioSource>();
+            Assert.True(bgm.isPlaying && bgm.loop && bgm.mute);
+            Assert.Equal("bgm_quest", bgm.clip.name);
+
+            run.Restart();
+            run.Run("scene AssetBundleAudioSample", "tap Bgm", "tap Se");
+            Assert.True(run.Player.Find("Bgm").GetComponent<AudioSource>().mute);
+            var se = run.Player.Find("Se").GetComponent<AudioSource>();
+            Assert.True(se.isPlaying && !se.loop && !se.mute);
+            Assert.Equal(("attack", 0.5f), (se.clip.name, se.volume));
+        }
+
+        [Fact]
+        public void ASpriteControllerLoadsItsSpriteIntoItsRendererWhenEnabled()
+        {
+            using var run = GameRun.Start();
+            var go = new GameObject("Piece");
+            go.SetActive(false);
+            var controller = go.AddComponent<PieceSprite>();
+            SceneKit.Set(controller, "_target", go.AddComponent<SpriteRenderer>());
+            SceneKit.Set(controller, "_assetBundleName", "image1");
+            SceneKit.Set(controller, "_fileName", "Monster2");
+            go.SetActive(true);
+            Assert.Contains("Piece [Monster2]", Settled(run));
+            Assert.True(controller.IsComplete);
+        }
+
+        [Fact]
+        public void AMissingBundleReportsItsErrorToEachListenerAndIsTriedAgainNextTime()
+        {
+            using var run = GameRun.Start();
+            var bundles = GameServerHost.State.Seed["bundles"].AsObject();
+            var image1 = bundles["image1"];
+            bundles.Remove("image1");
+            var listener = new Listener();
+            AssetBundleLoaderManager.LoadAssetBundleFromCacheOrDownload(listener, Image1, 1);
+            var screen = run.Run("scene AssetBundleManagerSample", "show");
+            Assert.Equal("404 Not Found", listener.Error);
+            Assert.Contains("Failure : 1", screen);
+            Assert.Contains("Success : 0", screen);
+            Assert.DoesNotContain("[Wall]", screen);
+
+            bundles["image1"] = image1;
+            screen = run.Run("scene AssetBundleManagerSample", "show");
+            Assert.Contains("Success : 1", screen);
+            Assert.Contains("Wall [Wall]", screen);
+        }
+    }
+}

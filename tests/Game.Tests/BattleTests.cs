@@ -1,0 +1,209 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class BattleTests
+    {
+        /// <summary>A player past the tutorial at the Event scene (Home first, which loads the deck), that category's stage list open.</summary>
+        static GameRun AtStages(string category)
+        {
+            var run = GameRun.Start();
+            run.User.Data.tutorial_progress = 4;
+            run.Run("scene Home", "tap Canvas/Footer/Event", "tap Canvas/Event/" + category);
+            return run;
+        }
+
+        static string[] PlaceableSquares(string screen) =>
+            Regex.Matches(screen, @"^    (Mass_X\d_Y\d) \[canPut", RegexOptions.Multiline).Select(m => m.Groups[1].Value).ToArray();
+
+        static string FirstCard(string screen) => Regex.Match(screen, @"^  PlayerHand\n    (Hand\d+)", RegexOptions.Multiline).Groups[1].Value;
+
+        static bool MyTurn(string screen) => screen.Contains("timebar_myturn") && PlaceableSquares(screen).Length > 0;
+
+        /// <summary>A replay (the battle log's Watch) of units "index_unitId_hp_atk" and moves "index_x_y", the player moving first.</summary>
+        static GameRun Replay(string player, string enemy, string moves, int seconds)
+        {
+            string Deck(string first) => string.Join("&", (first + string.Concat(Enumerable.Range(first.Split('&').Length + 1, 12).Select(i => "&" + i + "_2_600_200"))).Split('&').Take(12));
+            var run = GameRun.Start();
+            run.Run("call DataManager.GameStart 1!" + Deck(player) + "~" + Deck(enemy) + "!" + moves + " false false false", "wait " + seconds);
+            return run;
+        }
+
+        static int Hp(GameRun run, string unit) => run.Player.Find("Board/Models/" + unit).GetComponent<BoardItem>().unitManager.hp;
+
+        [Fact]
+        public void StageSelectListsEachCategoryAndPlayTakesTheTicketForTheBattle()
+        {
+            using var run = AtStages("Item");
+            var screen = run.Player.Show();
+            Assert.Contains("Title \"Material hunt\"", screen);
+            Assert.Contains("Ticket \"2\"", screen);
+            Assert.Contains("Text \"ドロップ率50%UP\"", screen);
+            Assert.Contains("Count \"3\"", screen);
+            run.Run("tap Canvas/Event/StageDialog/List/0");
+            Assert.Contains("NeedTicket \"2\"", run.Player.Show());
+
+            run.Run("tap Canvas/Event/CheckDialog/Play");
+            screen = run.Player.Show();
+            Assert.Equal(8, run.User.Data.ticket);
+            Assert.Equal(1, run.User.StageToday[3]);
+            Assert.Equal(7, PlaceableSquares(screen).Length);  // stage 3: the player moves first, on the home row
+            Assert.Equal(5, Regex.Matches(screen, @"^    Hand\d+ \(button\)\n      Chara", RegexOptions.Multiline).Count - 12);
+            Assert.Contains("Turn \"1/10\"", screen);
+            Assert.Contains("EnemyLeader [chara_24]", screen);
+        }
+
+        [Fact]
+        public void AStageBattleAgainstTheAiPlaysToTheResultAndTheWinPaysItsRewards()
+        {
+            using var run = AtStages("Normal");
+            int coin = run.User.Data.coin;
+            run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
+            bool dragged = false;
+            string screen = run.Player.Show();
+            for (int i = 0; i < 60 && !screen.Contains("\n  Result\n"); i++, screen = run.Player.Show())
+            {
+                if (!MyTurn(screen)) { run.Run("wait 3"); continue; }
+                var squares = PlaceableSquares(screen);
+                string card = "Canvas/PlayerHand/" + FirstCard(screen), square = "Board/Models/" + squares[squares.Length / 2];
+                run.Run(dragged ? "tap " + card : "drag " + card + " " + square, dragged ? "tap " + square : "");
+                dragged = true;
+                Assert.Contains(square.Substring(13) + "\n", run.Player.Show().Replace(" [canPut]", ""));
+            }
+            int my = int.Parse(Regex.Match(screen, "  Result\n(?:    .*\n)*?    PlayerMass \"(\\d+)\"").Groups[1].Value);
+            int enemy = int.Parse(Regex.Match(screen, "  Result\n(?:    .*\n)*?    EnemyMass \"(\\d+)\"").Groups[1].Value);
+            Assert.True(my > enemy, screen);
+            Assert.Contains("PlayerResult [result_win]", screen);
+            var play = run.User.PlayLog.Single();
+            Assert.Equal(("1", "1", "0"), (play["game_mode"], play["stage_no"], play["result"]));
+
+            run.Run("tap Canvas/Result/Next", "tap Canvas/Treasure/TreasureRoot/Open");
+            screen = run.Player.Show();
+            Assert.Contains("Count \"x300\"", screen);
+            Assert.Contains("Image [chara_piece_16]", screen);
+            Assert.Equal(coin + 300, run.User.Data.coin);
+            Assert.Contains(run.User.Units, u => u.unitId == 16);
+            Assert.Equal(1, run.User.StageTreasure[1]);
+            run.Run("tap Canvas/Treasure/TreasureRoot/Home");
+            Assert.Contains("Footer", run.Player.Show());
+        }
+
+        [Fact]
+        public void TheOpeningStartsTheTutorialBattleWhoseEndMovesTheProgressOnToHome()
+        {
+            using var run = GameRun.Start();
+            run.Run("call MainManager.GetUserUnitItem", "scene Opening", "call OpeningManager.MojiAnimationFinish");
+            Assert.Contains("Coin \"x10000\"", run.Player.Show());
+            run.Run("tap Opening/RewardDialog/Start");
+            Assert.Equal(1, run.User.Data.tutorial_progress);
+            var screen = run.Player.Show();
+            Assert.Contains("Turn \"9/10\"", screen);
+            Assert.Contains("Player_KI_X2_Y5", screen);
+
+            run.Run("tap Canvas/TutorialDialog/Hint1/OK", "tap Canvas/PlayerHand/Hand4", "tap Board/Models/Mass_X3_Y4");
+            Assert.DoesNotContain("Player_FU_X3_Y4", run.Player.Show());  // only the scripted card, dragged
+            run.Run("drag Canvas/PlayerHand/Hand3 Board/Models/Mass_X3_Y4");
+            screen = run.Player.Show();
+            Assert.Contains("Player_KI_X3_Y4", screen);
+            Assert.Contains("Enemy_KA_X3_Y3", screen);  // the enemy's scripted answer
+            run.Run("tap Canvas/TutorialDialog/Hint2/OK", "drag Canvas/PlayerHand/Hand4 Board/Models/Mass_X4_Y4", "wait 10");
+            Assert.Contains("PlayerResult [result_win]", run.Player.Show());
+            Assert.Empty(run.User.PlayLog);
+
+            run.Run("tap Canvas/Result/Next", "tap Canvas/Treasure/TutorialReward/OK");
+            Assert.Equal(2, run.User.Data.tutorial_progress);
+            Assert.Contains("Footer", run.Player.Show());
+        }
+
+        [Fact]
+        public void ADoubleTapHeldOnABoardUnitShowsItsDetailAndTheSpeedButtonDoublesTheGameSpeed()
+        {
+            using var run = AtStages("Item");
+            run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play", "drag Canvas/PlayerHand/Hand0 Board/Models/Mass_X3_Y0");
+            run.Run("tap Board/Models/Player_FU_X3_Y0 2");
+            var screen = run.Player.Show();
+            Assert.Contains("MiniStatusWindow\n    Face [chara_deckicon_1]", screen);
+            Assert.Contains("Hp \"695\"", screen);
+            Assert.Contains("SkillName \"スキル119\"", screen);
+            run.Run("tap Canvas/Header/Speed");
+            Assert.DoesNotContain("MiniStatusWindow", run.Player.Show());  // closes as the finger lifts
+
+            Assert.Contains("Text \"SFast\"", run.Player.Show());
+            Assert.Equal(2f, UnityEngine.Time.timeScale);
+            run.Run("tap Canvas/Header/Speed");
+            Assert.Equal(1f, UnityEngine.Time.timeScale);
+        }
+
+        [Fact]
+        public void TapsOnASquareThatTakesNoUnitOrWhileTheBoardMovesDoNothing()
+        {
+            using var run = AtStages("Item");
+            run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play", "tap Canvas/PlayerHand/Hand0", "tap Board/Models/Mass_X3_Y3");
+            Assert.DoesNotContain("Player_", run.Player.Show());
+
+            run.Run("tap Board/Models/Mass_X3_Y0");
+            run.Run("tap Canvas/PlayerHand/Hand1");  // during the enemy's answer
+            var screen = run.Player.Show();
+            Assert.Contains("Player_FU_X3_Y0", screen);
+            run.Run("tap Board/Models/" + PlaceableSquares(screen)[0]);
+            Assert.Single(Regex.Matches(run.Player.Show(), "Player_"));
+        }
+
+        [Fact]
+        public void AStageWithTooFewTicketsOrNoPlaysLeftIsRefused()
+        {
+            using var run = AtStages("Unit");
+            run.User.Data.ticket = 2;
+            run.Run("call MainManager.GetUserUnitItem", "tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
+            Assert.Contains("NotEnoughDialog\n      HaveTicket \"2\"", run.Player.Show());
+            Assert.Equal(2, run.User.Data.ticket);
+            Assert.Empty(run.User.StagePlays);
+
+            run.User.StageToday[3] = 3;
+            run.Run("tap Canvas/Event/NotEnoughDialog/Close", "tap Canvas/Event/CheckDialog/Cancel", "scene Event", "tap Canvas/Event/Item");
+            Assert.Contains("Cover", run.Player.Show());
+            run.Run("tap Canvas/Event/StageDialog/List/0");
+            Assert.DoesNotContain("CheckDialog", run.Player.Show());
+        }
+
+        [Fact]
+        public void AUnitGoesOnAnEmptyHomeRowSquareOrAnEmptySquareItsSideHolds()
+        {
+            using var run = Replay("1_2_600_200", "1_2_600_200", "1_3_0&1_3_6", 5);
+            var screen = run.Player.Show();
+            Assert.Equal(new[] { "Mass_X0_Y0", "Mass_X1_Y0", "Mass_X2_Y0", "Mass_X4_Y0", "Mass_X5_Y0", "Mass_X6_Y0", "Mass_X3_Y1" }, PlaceableSquares(screen));
+            Assert.Contains("Mass_X3_Y1\n      Area [area, blue]", screen);
+            Assert.Contains("Mass_X3_Y5\n      Area [area, red]", screen);
+            Assert.Contains("PlayerMass \"2\"", screen);
+        }
+
+        [Fact]
+        public void AnAttackThatKillsDrawsTheDeadUnitsCounterAndPromotesTheAttacker()
+        {
+            // the enemy KY covers (1,4) where its KA (skill 3: strikes back when killed) stands; the player's HI at (3,0) reaches the KA's (3,2)
+            using var run = Replay("1_8_1000_300", "1_28_800_100&2_119_200_150", "2_6_0&1_1_6&3_5_0&2_1_4&1_3_0", 15);
+            var screen = run.Player.Show();
+            Assert.DoesNotContain("Enemy_KA", screen);
+            Assert.Equal(1000 - 165, Hp(run, "Player_HI_X3_Y0"));  // the KA's 150 and 15% of its engaged KY's 100
+            Assert.Contains("Player_HI_X3_Y0 [chara_piece_8]\n      Piece [piece_back_7]", screen);
+            Assert.Contains("Mass_X4_Y1\n      Area [area, blue]", screen);  // the promoted RY's diagonal
+            Assert.Contains("EnemyMass \"3\"", screen);
+        }
+
+        [Fact]
+        public void TheTwentiethPlacementEndsTheGameWonOnSquareCount()
+        {
+            // ten FU rows apart, then the player's KY at (3,1) takes two squares more than the enemy's FU
+            var moves = string.Join("&", Enumerable.Range(0, 7).SelectMany(x => new[] { (x + 1) + "_" + x + "_0", (x + 1) + "_" + x + "_6" }))
+                + "&8_0_1&8_0_5&9_1_1&9_1_5&1_3_1&10_2_5";
+            using var run = Replay("1_28_600_200", "", moves, 90);
+            var screen = run.Player.Show();
+            Assert.Contains("Turn \"10/10\"", screen);
+            Assert.Contains("PlayerResult [result_win]", screen);
+            Assert.Contains("PlayerMass \"18\"\n    EnemyMass \"17\"", screen);
+        }
+    }
+}
