@@ -23,10 +23,18 @@ namespace Game.Tests
 
         static bool MyTurn(string screen) => screen.Contains("timebar_myturn") && PlaceableSquares(screen).Length > 0;
 
+        static int Cards(string screen, string hand) => Regex.Match(screen, "^  " + hand + "\n((?:    .*\n)+)", RegexOptions.Multiline).Groups[1].Value
+            .Split('\n').Count(l => Regex.IsMatch(l, @"^    Hand\d+ \(button\)"));
+
         /// <summary>A replay (the battle log's Watch) of units "index_unitId_hp_atk" and moves "index_x_y", the player moving first.</summary>
         static GameRun Replay(string player, string enemy, string moves, int seconds)
         {
-            string Deck(string first) => string.Join("&", (first + string.Concat(Enumerable.Range(first.Split('&').Length + 1, 12).Select(i => "&" + i + "_2_600_200"))).Split('&').Take(12));
+            string Deck(string first)
+            {
+                var units = first.Split('&', System.StringSplitOptions.RemoveEmptyEntries).ToList();
+                while (units.Count < 12) units.Add(units.Count + 1 + "_2_600_200");
+                return string.Join("&", units);
+            }
             var run = GameRun.Start();
             run.Run("call DataManager.GameStart 1!" + Deck(player) + "~" + Deck(enemy) + "!" + moves + " false false false", "wait " + seconds);
             return run;
@@ -51,7 +59,7 @@ namespace Game.Tests
             Assert.Equal(8, run.User.Data.ticket);
             Assert.Equal(1, run.User.StageToday[3]);
             Assert.Equal(7, PlaceableSquares(screen).Length);  // stage 3: the player moves first, on the home row
-            Assert.Equal(5, Regex.Matches(screen, @"^    Hand\d+ \(button\)\n      Chara", RegexOptions.Multiline).Count - 12);
+            Assert.Equal((5, 12), (Cards(screen, "PlayerHand"), Cards(screen, "EnemyHand")));
             Assert.Contains("Turn \"1/10\"", screen);
             Assert.Contains("EnemyLeader [chara_24]", screen);
         }
@@ -62,16 +70,14 @@ namespace Game.Tests
             using var run = AtStages("Normal");
             int coin = run.User.Data.coin;
             run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
-            bool dragged = false;
             string screen = run.Player.Show();
-            for (int i = 0; i < 60 && !screen.Contains("\n  Result\n"); i++, screen = run.Player.Show())
+            for (int moves = 0; moves < 60 && !screen.Contains("\n  Result\n"); screen = run.Player.Show())
             {
                 if (!MyTurn(screen)) { run.Run("wait 3"); continue; }
                 var squares = PlaceableSquares(screen);
                 string card = "Canvas/PlayerHand/" + FirstCard(screen), square = "Board/Models/" + squares[squares.Length / 2];
-                run.Run(dragged ? "tap " + card : "drag " + card + " " + square, dragged ? "tap " + square : "");
-                dragged = true;
-                Assert.Contains(square.Substring(13) + "\n", run.Player.Show().Replace(" [canPut]", ""));
+                if (moves++ == 0) run.Run("drag " + card + " " + square);
+                else run.Run("tap " + card, "tap " + square);
             }
             int my = int.Parse(Regex.Match(screen, "  Result\n(?:    .*\n)*?    PlayerMass \"(\\d+)\"").Groups[1].Value);
             int enemy = int.Parse(Regex.Match(screen, "  Result\n(?:    .*\n)*?    EnemyMass \"(\\d+)\"").Groups[1].Value);
@@ -79,6 +85,7 @@ namespace Game.Tests
             Assert.Contains("PlayerResult [result_win]", screen);
             var play = run.User.PlayLog.Single();
             Assert.Equal(("1", "1", "0"), (play["game_mode"], play["stage_no"], play["result"]));
+            Assert.Equal(20, play["kifu"].Split('!')[2].Split('&').Length);
 
             run.Run("tap Canvas/Result/Next", "tap Canvas/Treasure/TreasureRoot/Open");
             screen = run.Player.Show();
@@ -103,8 +110,8 @@ namespace Game.Tests
             Assert.Contains("Turn \"9/10\"", screen);
             Assert.Contains("Player_KI_X2_Y5", screen);
 
-            run.Run("tap Canvas/TutorialDialog/Hint1/OK", "tap Canvas/PlayerHand/Hand4", "tap Board/Models/Mass_X3_Y4");
-            Assert.DoesNotContain("Player_FU_X3_Y4", run.Player.Show());  // only the scripted card, dragged
+            run.Run("tap Canvas/TutorialDialog/Hint1/OK", "tap Canvas/PlayerHand/Hand3", "tap Board/Models/Mass_X3_Y4");
+            Assert.DoesNotContain("Player_KI_X3_Y4", run.Player.Show());  // the tutorial takes the scripted card only by a drag
             run.Run("drag Canvas/PlayerHand/Hand3 Board/Models/Mass_X3_Y4");
             screen = run.Player.Show();
             Assert.Contains("Player_KI_X3_Y4", screen);
@@ -114,8 +121,8 @@ namespace Game.Tests
             Assert.Empty(run.User.PlayLog);
 
             run.Run("tap Canvas/Result/Next", "tap Canvas/Treasure/TutorialReward/OK");
-            Assert.Equal(2, run.User.Data.tutorial_progress);
-            Assert.Contains("Footer", run.Player.Show());
+            Assert.Equal(3, run.User.Data.tutorial_progress);  // 2, and Home's own tutorial takes it on to 3
+            Assert.Contains("HomeTutorial", run.Player.Show());
         }
 
         [Fact]
@@ -144,8 +151,10 @@ namespace Game.Tests
             run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play", "tap Canvas/PlayerHand/Hand0", "tap Board/Models/Mass_X3_Y3");
             Assert.DoesNotContain("Player_", run.Player.Show());
 
-            run.Run("tap Board/Models/Mass_X3_Y0");
-            run.Run("tap Canvas/PlayerHand/Hand1");  // during the enemy's answer
+            Engine.Touch(run.Player.Find("Board/Models/Mass_X3_Y0"));
+            Engine.Frame();
+            Engine.Frame();
+            run.Run("tap Canvas/PlayerHand/Hand1");  // while the unit goes down
             var screen = run.Player.Show();
             Assert.Contains("Player_FU_X3_Y0", screen);
             run.Run("tap Board/Models/" + PlaceableSquares(screen)[0]);
@@ -163,8 +172,8 @@ namespace Game.Tests
             Assert.Empty(run.User.StagePlays);
 
             run.User.StageToday[3] = 3;
-            run.Run("tap Canvas/Event/NotEnoughDialog/Close", "tap Canvas/Event/CheckDialog/Cancel", "scene Event", "tap Canvas/Event/Item");
-            Assert.Contains("Cover", run.Player.Show());
+            run.Run("scene Event", "tap Canvas/Event/Item");
+            Assert.Contains("Count \"0\"\n          Cover", run.Player.Show());
             run.Run("tap Canvas/Event/StageDialog/List/0");
             Assert.DoesNotContain("CheckDialog", run.Player.Show());
         }
@@ -175,8 +184,8 @@ namespace Game.Tests
             using var run = Replay("1_2_600_200", "1_2_600_200", "1_3_0&1_3_6", 5);
             var screen = run.Player.Show();
             Assert.Equal(new[] { "Mass_X0_Y0", "Mass_X1_Y0", "Mass_X2_Y0", "Mass_X4_Y0", "Mass_X5_Y0", "Mass_X6_Y0", "Mass_X3_Y1" }, PlaceableSquares(screen));
-            Assert.Contains("Mass_X3_Y1\n      Area [area, blue]", screen);
-            Assert.Contains("Mass_X3_Y5\n      Area [area, red]", screen);
+            Assert.Contains("Mass_X3_Y0\n      Area [area, blue]", screen);
+            Assert.Contains("Mass_X3_Y6\n      Area [area, red]", screen);
             Assert.Contains("PlayerMass \"2\"", screen);
         }
 
@@ -184,10 +193,10 @@ namespace Game.Tests
         public void AnAttackThatKillsDrawsTheDeadUnitsCounterAndPromotesTheAttacker()
         {
             // the enemy KY covers (1,4) where its KA (skill 3: strikes back when killed) stands; the player's HI at (3,0) reaches the KA's (3,2)
-            using var run = Replay("1_8_1000_300", "1_28_800_100&2_119_200_150", "2_6_0&1_1_6&3_5_0&2_1_4&1_3_0", 15);
+            using var run = Replay("1_8_1000_300", "1_28_800_110&2_119_200_150", "2_6_0&1_1_6&3_5_0&2_1_4&1_3_0", 15);
             var screen = run.Player.Show();
             Assert.DoesNotContain("Enemy_KA", screen);
-            Assert.Equal(1000 - 165, Hp(run, "Player_HI_X3_Y0"));  // the KA's 150 and 15% of its engaged KY's 100
+            Assert.Equal(1000 - 150 - 17, Hp(run, "Player_HI_X3_Y0"));  // the KA's 150 and 15% of its engaged KY's 110, rounded up
             Assert.Contains("Player_HI_X3_Y0 [chara_piece_8]\n      Piece [piece_back_7]", screen);
             Assert.Contains("Mass_X4_Y1\n      Area [area, blue]", screen);  // the promoted RY's diagonal
             Assert.Contains("EnemyMass \"3\"", screen);
@@ -197,8 +206,8 @@ namespace Game.Tests
         public void TheTwentiethPlacementEndsTheGameWonOnSquareCount()
         {
             // ten FU rows apart, then the player's KY at (3,1) takes two squares more than the enemy's FU
-            var moves = string.Join("&", Enumerable.Range(0, 7).SelectMany(x => new[] { (x + 1) + "_" + x + "_0", (x + 1) + "_" + x + "_6" }))
-                + "&8_0_1&8_0_5&9_1_1&9_1_5&1_3_1&10_2_5";
+            var moves = string.Join("&", Enumerable.Range(0, 7).SelectMany(x => new[] { (x + 2) + "_" + x + "_0", (x + 1) + "_" + x + "_6" }))
+                + "&9_0_1&8_0_5&10_1_1&9_1_5&1_3_1&10_2_5";
             using var run = Replay("1_28_600_200", "", moves, 90);
             var screen = run.Player.Show();
             Assert.Contains("Turn \"10/10\"", screen);

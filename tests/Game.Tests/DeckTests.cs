@@ -17,8 +17,16 @@ namespace Game.Tests
             run.User.Data.tutorial_progress = 4;
             setUp?.Invoke(run.User);
             if (home) run.Run("scene Home");
-            run.Run("scene Deck", "tap Canvas/DeckTutorialDialog/Close");
+            Do(run, "scene Deck", "tap Canvas/DeckTutorialDialog/Close");
             return run;
+        }
+
+        /// <summary>Runs the commands; none may print an error (an exception the game threw).</summary>
+        static string Do(GameRun run, params string[] commands)
+        {
+            var output = run.Run(commands);
+            Assert.DoesNotContain("error:", output);
+            return output;
         }
 
         static int Id(GameRun run, int unitId) => run.User.Units.Last(x => x.unitId == unitId).id;
@@ -33,25 +41,25 @@ namespace Game.Tests
             return Regex.Matches(list, @"chara_deckicon_(\d+)").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
         }
 
-        static string Status(GameRun run, string node) => run.Run($"tap {node}", $"tap {Back}/Status", "show");
+        static string Status(GameRun run, string node) => Do(run, $"tap {node}", $"tap {Back}/Status", "show");
 
         [Fact]
         public void UnitsGoInByTapAndByDragAndTheSavedDeckComesBackAndLeadsHome()
         {
             using var run = Open();
             var u = run.User;
-            Assert.DoesNotContain("DeckSaveDialog", run.Run("tap Canvas/Deck/Save", "show"));
-            run.Run($"tap {Deck}[11]", $"tap {DeckBack}/Remove");
-            run.Run($"tap {List}[0]", $"tap {Back}/Insert");
+            Assert.DoesNotContain("DeckSaveDialog", Do(run, "tap Canvas/Deck/Save", "show"));
+            Do(run, $"tap {Deck}[11]", $"tap {DeckBack}/Remove");
+            Do(run, $"tap {List}[0]", $"tap {Back}/Insert");
             Assert.Equal(new[] { 13, 10, 1 }, ListOrder(run));
-            run.Run($"hold {List}[1]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[8]");
-            run.Run($"tap {Deck}[11]", $"tap {DeckBack}/Leader");
-            run.Run("tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
+            Do(run, $"hold {List}[1]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[8]");
+            Do(run, $"tap {Deck}[11]", $"tap {DeckBack}/Leader");
+            Do(run, "tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
             var saved = new[] { 14, 2, 3, 4, 5, 6, 7, 8, 10, 11, 12, 1 }.Select(x => x == 1 ? u.Units.First(y => y.unitId == 1).id : Id(run, x)).ToArray();
             Assert.Equal(Ids(saved), u.DeckList[0]);
 
             run.Restart();
-            var screen = run.Run("scene Deck", "show");
+            var screen = Do(run, "scene Deck", "show");
             Assert.Matches(@"DeckNode\(Clone\) \(button\)\n\s+Unit\n\s+Chara \[chara_deckicon_14\][^\n]*\n[^\n]*\n[^\n]*\n\s+Leader", screen);
             Assert.Contains("[chara_14]", run.Run("scene Home", "show"));
         }
@@ -61,14 +69,14 @@ namespace Game.Tests
         {
             using var run = Open();
             var before = run.User.DeckList[0];
-            run.Run($"tap {Deck}[11]", $"tap {DeckBack}/Remove", "tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
+            Do(run, $"tap {Deck}[11]", $"tap {DeckBack}/Remove", "tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
             Assert.Contains("Text \"" + Localization.GetText("t176"), run.Player.Show());
-            run.Run("tap Canvas/DeckErrorDialog/Close", $"hold {List}[3]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[11]");
+            Do(run, "tap Canvas/DeckErrorDialog/Close", $"hold {List}[3]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[11]");
             Assert.Contains("Text \"" + Localization.GetText("t177"), run.Player.Show());
-            run.Run("tap Canvas/DeckErrorDialog/Close", $"hold {List}[2]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[11]");
+            Do(run, "tap Canvas/DeckErrorDialog/Close", $"hold {List}[2]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[11]");
             Assert.Contains("Text \"" + Localization.GetText("t178"), run.Player.Show());
-            run.Run("tap Canvas/DeckErrorDialog/Close", "tap Canvas/Footer/Home");
-            Assert.Contains("Discard", run.Run("show"));
+            Do(run, "tap Canvas/DeckErrorDialog/Close", "tap Canvas/Footer/Home");
+            Assert.Contains("Discard", Do(run, "show"));
             run.Run("tap Canvas/DeckSaveDialog/Discard");
             Assert.DoesNotContain("DeckScroll", run.Run("show"));
             Assert.Equal(before, run.User.DeckList[0]);
@@ -88,14 +96,14 @@ namespace Game.Tests
             Assert.Equal(orders[0], ListOrder(run));
             // a favourite mark (DataManager.AddUnit) keeps the unit's date for the newest-first sort
             Status(run, List + "[2]");
-            run.Run("tap Canvas/StatusDialog/Favorite", "tap Canvas/StatusDialog/Close");
+            Do(run, "tap Canvas/StatusDialog/Favorite", "tap Canvas/StatusDialog/Close");
             for (int i = 4; i >= 1; i--)
             {
-                run.Run("tap Canvas/Deck/Sort/Dropdown", $"tap \"Canvas/Deck/Sort/Dropdown/Dropdown List/Item {i}: {Localization.GetText(keys[i])}\"");
+                Do(run, "tap Canvas/Deck/Sort/Dropdown", $"tap \"Canvas/Deck/Sort/Dropdown/Dropdown List/Item {i}: {Localization.GetText(keys[i])}\"");
                 Assert.Equal(orders[i], ListOrder(run));
             }
             run.Restart();
-            Assert.Contains("Caption \"" + Localization.GetText("t22"), run.Run("scene Deck", "show"));
+            Assert.Contains("Caption \"" + Localization.GetText("t22"), Do(run, "scene Deck", "show"));
             Assert.Equal(orders[1], ListOrder(run));
         }
 
@@ -108,13 +116,13 @@ namespace Game.Tests
             foreach (var s in new[] { "unitFullImage [chara_14]", "unitName \"" + Localization.GetText("u14"), "unitLv \"1\"", "unitAtk \"248\"", "unitHp \"718\"",
                 "skillName \"" + Localization.GetText("s117"), "Favorite (button) [favorite_off]" })
                 Assert.Contains(s, screen);
-            Assert.Contains("[favorite_on]", run.Run("tap Canvas/StatusDialog/Favorite", "show"));
+            Assert.Contains("[favorite_on]", Do(run, "tap Canvas/StatusDialog/Favorite", "show"));
             Assert.Equal(1, unit.favorite);
 
             run.Restart();
-            run.Run("scene Deck");
+            Do(run, "scene Deck");
             Assert.Contains("[favorite_on]", Status(run, List + "[0]"));
-            Assert.Contains("[favorite_off]", run.Run("tap Canvas/StatusDialog/Favorite", "show"));
+            Assert.Contains("[favorite_off]", Do(run, "tap Canvas/StatusDialog/Favorite", "show"));
             Assert.Equal(0, unit.favorite);
         }
 
@@ -124,22 +132,22 @@ namespace Game.Tests
             using var run = Open(home: true, setUp: u => u.Data.coin = 800);
             var unit = run.User.Units.Last(x => x.unitId == 10);
             Status(run, List + "[1]");
-            var screen = run.Run("tap Canvas/StatusDialog/Upgrade", "show");
+            var screen = Do(run, "tap Canvas/StatusDialog/Upgrade", "show");
             Assert.Contains("Text \"800/833\"", screen);
-            Assert.Contains("NotEnoughDialog", run.Run("tap Canvas/UpgradeDialog/UpgradeCover", "show"));
+            Assert.Contains("NotEnoughDialog", Do(run, "tap Canvas/UpgradeDialog/UpgradeCover", "show"));
             Assert.Equal(1, unit.level);
 
             run.User.Data.coin = 10000;
             run.Run("scene Home", "scene Deck");
             Status(run, List + "[1]");
-            run.Run("tap Canvas/StatusDialog/Upgrade", "tap Canvas/UpgradeDialog/Materials/Plus5");
-            Assert.Contains("unitLv \"<color=#F2B015FF>MAX</color>\"", run.Run("show"));
-            run.Run("tap Canvas/UpgradeDialog/Upgrade");
-            Assert.Contains("PlusAtk \"(+46)\"", run.Run("call UpgradeAnimation.UpdateLevelText", "show"));
-            Assert.Contains("UserLevelUp", run.Run("call UpgradeAnimation.Finish", "show"));
+            Do(run, "tap Canvas/StatusDialog/Upgrade", "tap Canvas/UpgradeDialog/Materials/Plus5");
+            Assert.Contains("unitLv \"<color=#F2B015FF>MAX</color>\"", Do(run, "show"));
+            Do(run, "tap Canvas/UpgradeDialog/Upgrade");
+            Assert.Contains("PlusAtk \"(+46)\"", Do(run, "call UpgradeAnimation.UpdateLevelText", "show"));
+            Assert.Contains("UserLevelUp", Do(run, "call UpgradeAnimation.Finish", "show"));
             Assert.Equal(5, unit.level);
             Assert.Equal(10000 - 8332, run.User.Data.coin);
-            screen = run.Run("call AnimationEnd.End", "show");
+            screen = Do(run, "call AnimationEnd.End", "show");
             Assert.Contains("UpgradeCover", screen);
             Assert.DoesNotContain("UpgradeDialog", screen);
         }
@@ -150,8 +158,8 @@ namespace Game.Tests
             using var run = Open(home: true);
             var unit = run.User.Units.Last(x => x.unitId == 1);
             Status(run, List + "[2]");
-            run.Run("tap Canvas/StatusDialog/Evolution", "tap Canvas/Evolution/Start/Normal");
-            var screen = run.Run("tap Canvas/Evolution/Second/EvoScroll/NormalPage/EvolveCover", "show");
+            Do(run, "tap Canvas/StatusDialog/Evolution", "tap Canvas/Evolution/Start/Normal");
+            var screen = Do(run, "tap Canvas/Evolution/Second/EvoScroll/NormalPage/EvolveCover", "show");
             Assert.Contains("Text \"0/2\"", screen);
             Assert.Contains("Message \"" + Localization.GetText("t144"), screen);
             Assert.Equal(1, unit.unitId);
@@ -159,10 +167,10 @@ namespace Game.Tests
             (run.User.Items[6], run.User.Items[22]) = (2, 1);
             run.Run("scene Home", "scene Deck");
             Status(run, List + "[2]");
-            run.Run("tap Canvas/StatusDialog/Evolution", "tap Canvas/Evolution/Start/Normal", "tap Canvas/Evolution/Second/EvoScroll/NormalPage/Evolve",
+            Do(run, "tap Canvas/StatusDialog/Evolution", "tap Canvas/Evolution/Start/Normal", "tap Canvas/Evolution/Second/EvoScroll/NormalPage/Evolve",
                 "tap Canvas/Evolution/EvolutionCheck/OK", "call EvolutionAnimation.Chenge");
-            Assert.Contains("unitName \"" + Localization.GetText("u49"), run.Run("show"));
-            run.Run("call EvolutionAnimation.AnimationFinish");
+            Assert.Contains("unitName \"" + Localization.GetText("u49"), Do(run, "show"));
+            Do(run, "call EvolutionAnimation.AnimationFinish");
             Assert.Equal((49, 1), (unit.unitId, unit.level));
             Assert.Equal((0, 0, 10000 - 300), (run.User.ItemNum(6), run.User.ItemNum(22), run.User.Data.coin));
         }
@@ -173,20 +181,20 @@ namespace Game.Tests
             using var run = Open();
             var u = run.User;
             Status(run, List + "[1]");
-            var screen = run.Run("tap Canvas/StatusDialog/Sale", "show");
+            var screen = Do(run, "tap Canvas/StatusDialog/Sale", "show");
             Assert.Contains("Value \"5\"", screen);
-            run.Run("tap Canvas/UnitSale/SaleCheck/Yes", "tap Canvas/UnitSale/SaleFinish/Close");
+            Do(run, "tap Canvas/UnitSale/SaleCheck/Yes", "tap Canvas/UnitSale/SaleFinish/Close");
             Assert.DoesNotContain(u.Units, x => x.unitId == 10);
             Assert.Equal(105, u.Data.spirit);
 
             Status(run, List + "[0]");
-            run.Run("tap Canvas/StatusDialog/Favorite", "tap Canvas/StatusDialog/Sale");
-            Assert.Contains("Message \"" + Localization.GetText("t153"), run.Run("show"));
-            run.Run("tap Canvas/UnitSale/SaleFavorite/No", "tap Canvas/StatusDialog/Close", "tap Canvas/Deck/BulkSale");
-            run.Run("tap Canvas/BulkSale/BulkSaleDialog/List/SaleNode(Clone)[0]", "tap Canvas/BulkSale/BulkSaleDialog/List/SaleNode(Clone)[1]");
-            Assert.Contains("Total \"30\"", run.Run("show"));
-            run.Run("tap Canvas/BulkSale/BulkSaleDialog/Sell", "tap Canvas/BulkSale/BulkFavorite/Yes", "tap Canvas/BulkSale/BulkCheck/Yes");
-            Assert.Contains("Result \"" + Localization.GetTextAndValue("t232", "2"), run.Run("show"));
+            Do(run, "tap Canvas/StatusDialog/Favorite", "tap Canvas/StatusDialog/Sale");
+            Assert.Contains("Message \"" + Localization.GetText("t153"), Do(run, "show"));
+            Do(run, "tap Canvas/UnitSale/SaleFavorite/No", "tap Canvas/StatusDialog/Close", "tap Canvas/Deck/BulkSale");
+            Do(run, "tap Canvas/BulkSale/BulkSaleDialog/List/SaleNode(Clone)[0]", "tap Canvas/BulkSale/BulkSaleDialog/List/SaleNode(Clone)[1]");
+            Assert.Contains("Total \"30\"", Do(run, "show"));
+            Do(run, "tap Canvas/BulkSale/BulkSaleDialog/Sell", "tap Canvas/BulkSale/BulkFavorite/Yes", "tap Canvas/BulkSale/BulkCheck/Yes");
+            Assert.Contains("Result \"" + Localization.GetTextAndValue("t232", "2"), Do(run, "show"));
             Assert.Equal(12, u.Units.Count);
             Assert.Equal(135, u.Data.spirit);
         }

@@ -41,7 +41,11 @@ namespace Player.Scenes
             Button("Close", dialog.gameObject, maintenance.TouchClose);
 
             Obj<SceneChangeEffect>("SceneChangeEffect", root);
-            Obj<SoundManager>("SoundManager", root);
+            var sound = Obj<SoundManager>("SoundManager", root);
+            var bgm = Obj<AudioSource>("Bgm", sound.gameObject);
+            bgm.loop = true;
+            bgm.playOnAwake = false;
+            Set(sound, "_bgmSource", bgm);
             Obj<AppsFlyerCustom>("AppsFlyerCustom", root);
         }
     }
