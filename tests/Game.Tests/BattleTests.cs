@@ -69,6 +69,7 @@ namespace Game.Tests
         {
             using var run = AtStages("Normal");
             int coin = run.User.Data.coin;
+            UnityEngine.Random.InitState(1);  // the deck shuffles, the first move and the AI's choices
             run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
             string screen = run.Player.Show();
             for (int moves = 0; moves < 60 && !screen.Contains("\n  Result\n"); screen = run.Player.Show())

@@ -29,10 +29,6 @@ namespace Game.Tests
             return output;
         }
 
-        static int Id(GameRun run, int unitId) => run.User.Units.Last(x => x.unitId == unitId).id;
-
-        static string Ids(params int[] ids) => string.Join(",", ids);
-
         /// <summary>The unit ids the list shows, top first.</summary>
         static int[] ListOrder(GameRun run)
         {
@@ -55,12 +51,11 @@ namespace Game.Tests
             Do(run, $"hold {List}[1]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[8]");
             Do(run, $"tap {Deck}[11]", $"tap {DeckBack}/Leader");
             Do(run, "tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
-            var saved = new[] { 14, 2, 3, 4, 5, 6, 7, 8, 10, 11, 12, 1 }.Select(x => x == 1 ? u.Units.First(y => y.unitId == 1).id : Id(run, x)).ToArray();
-            Assert.Equal(Ids(saved), u.DeckList[0]);
+            Assert.Equal(new[] { 14, 2, 3, 4, 5, 6, 7, 8, 10, 11, 12, 1 }, User.Ids(u.DeckList[0]).Select(id => u.Unit(id).unitId));
 
             run.Restart();
             var screen = Do(run, "scene Deck", "show");
-            Assert.Matches(@"DeckNode\(Clone\) \(button\)\n\s+Unit\n\s+Chara \[chara_deckicon_14\][^\n]*\n[^\n]*\n[^\n]*\n\s+Leader", screen);
+            Assert.Matches(@"Deck1\n.*\n\s+Unit\n\s+Chara \[chara_deckicon_14\]\n.*\n.*\n\s+Leader", screen);
             Assert.Contains("[chara_14]", run.Run("scene Home", "show"));
         }
 

@@ -234,8 +234,6 @@ namespace Player.Scenes
             Set(evolution, "secountRoot", second);
             var scroll = Obj<RecordScrollManager>("EvoScroll", second);
             scroll.snapScrollRect = scroll.gameObject.AddComponent<SnapScrollRect>();
-            scroll.leftPageMoveObje = Obj("LeftPage", scroll.gameObject);
-            scroll.rightPageMoveObje = Obj("RightPage", scroll.gameObject);
             Set(evolution, "recordScrollManager", scroll);
             foreach (bool normal in new[] { true, false })
             {

@@ -24,6 +24,7 @@ namespace Player.Scenes
             Set(home, "presentManager", Present(canvas));
             Set(home, "missionManager", Mission(canvas));
             Set(home, "loginBonusManager", LoginBonus(canvas));
+            BattleLog(canvas, "PicUp", false);
             var matching = Obj<MatchingManager>("Matching", canvas);
             var dialog = Dialog("MatchingDialog", matching.gameObject, false);
             Set(matching, "dialog", dialog);
@@ -188,9 +189,45 @@ namespace Player.Scenes
             Set(m, "nextItemNum", Obj<Text>("NextNum", dialog));
             Button("OK", dialog, () => dialog.SetActive(false));
             Set(m, "moviePopUp", Obj("MoviePopUp", m.gameObject, false));
-            Set(m, "battleLogManager", Obj<BattleLogManager>("BattleLog", canvas));
+            Set(m, "battleLogManager", BattleLog(canvas, "BattleLog", true));
             return m;
         }
+
+        /// <summary>A battle list: the player's own battles (own) or the picked-up ones; a row's Watch asks in the check dialog, its leaders open the profiles.</summary>
+        static BattleLogManager BattleLog(GameObject canvas, string name, bool own)
+        {
+            var m = Obj<BattleLogManager>(name, canvas);
+            Set(m, "_userLogLoad", own);
+            Button("Open", m.gameObject, m.Open);
+            var dialog = Dialog("Dialog", m.gameObject);
+            Set(m, "battlLogDialog", dialog);
+
+            var prefab = Engine.Prefab("BattleLogItem");
+            var item = prefab.AddComponent<BattleLogItem>();
+            foreach (var side in new[] { "my", "enemy" })
+            {
+                var who = side == "my" ? "My" : "Enemy";
+                Set(item, side + "ResultImage", Obj<Image>(who + "Result", prefab));
+                Set(item, side + "NameText", Obj<Text>(who + "Name", prefab));
+                Set(item, side + "RankImage", Obj<Image>(who + "Rank", prefab));
+                Set(item, side + "BukunText", Obj<Text>(who + "Bukun", prefab));
+                Set(item, side + "LeaderImage", Leader(who + "Leader", item, side == "enemy"));
+            }
+            foreach (var r in new[] { "win", "lose", "draw" }) Set(item, r + "Sprite", new Sprite { name = "log_" + r });
+            Set(item, "massText", Obj<Text>("Mass", prefab));
+            Set(item, "timeText", Obj<Text>("Time", prefab));
+            Button("Watch", prefab, item.OpenPage);
+            Set(m, "infiniteScroll", Scroll(dialog.gameObject, prefab, m.SetItem));
+
+            var check = Dialog("CheckDialog", m.gameObject);
+            Set(m, "checkDialog", check);
+            Button("Watch", check.gameObject, m.Watch);
+            return m;
+        }
+
+        /// <summary>A row's leader icon; a tap opens that side's profile (one closure a button, so that a row's clone calls its own item).</summary>
+        static Image Leader(string name, BattleLogItem item, bool enemy) =>
+            Button(name, item.gameObject, () => item.OpenProfile(enemy)).gameObject.AddComponent<Image>();
 
         static TimeRewardManager TimeReward(GameObject canvas, GameObject footer)
         {
