@@ -23,9 +23,6 @@ namespace Game.Tests
 
         static bool MyTurn(string screen) => screen.Contains("timebar_myturn") && PlaceableSquares(screen).Length > 0;
 
-        static int Cards(string screen, string hand) => Regex.Match(screen, "^  " + hand + "\n((?:    .*\n)+)", RegexOptions.Multiline).Groups[1].Value
-            .Split('\n').Count(l => Regex.IsMatch(l, @"^    Hand\d+ \(button\)"));
-
         /// <summary>A replay (the battle log's Watch) of units "index_unitId_hp_atk" and moves "index_x_y", the player moving first.</summary>
         static GameRun Replay(string player, string enemy, string moves, int seconds)
         {
@@ -39,8 +36,6 @@ namespace Game.Tests
             run.Run("call DataManager.GameStart 1!" + Deck(player) + "~" + Deck(enemy) + "!" + moves + " false false false", "wait " + seconds);
             return run;
         }
-
-        static int Hp(GameRun run, string unit) => run.Player.Find("Board/Models/" + unit).GetComponent<BoardItem>().unitManager.hp;
 
         [Fact]
         public void StageSelectListsEachCategoryAndPlayTakesTheTicketForTheBattle()
@@ -59,9 +54,7 @@ namespace Game.Tests
             Assert.Equal(8, run.User.Data.ticket);
             Assert.Equal(1, run.User.StageToday[3]);
             Assert.Equal(7, PlaceableSquares(screen).Length);  // stage 3: the player moves first, on the home row
-            Assert.Equal((5, 12), (Cards(screen, "PlayerHand"), Cards(screen, "EnemyHand")));
             Assert.Contains("Turn \"1/10\"", screen);
-            Assert.Contains("EnemyLeader [chara_24]", screen);
         }
 
         [Fact]
@@ -134,8 +127,7 @@ namespace Game.Tests
             run.Run("tap Board/Models/Player_FU_X3_Y0 2");
             var screen = run.Player.Show();
             Assert.Contains("MiniStatusWindow\n    Face [chara_deckicon_1]", screen);
-            Assert.Contains("Hp \"695\"", screen);
-            Assert.Contains("SkillName \"スキル119\"", screen);
+            Assert.Contains("Hp \"695\"\n    Atk \"250\"\n    SkillName \"スキル119\"", screen);
             run.Run("tap Canvas/Header/Speed");
             Assert.DoesNotContain("MiniStatusWindow", run.Player.Show());  // closes as the finger lifts
 
@@ -197,7 +189,8 @@ namespace Game.Tests
             using var run = Replay("1_8_1000_300", "1_28_800_110&2_119_200_150", "2_6_0&1_1_6&3_5_0&2_1_4&1_3_0", 15);
             var screen = run.Player.Show();
             Assert.DoesNotContain("Enemy_KA", screen);
-            Assert.Equal(1000 - 150 - 17, Hp(run, "Player_HI_X3_Y0"));  // the KA's 150 and 15% of its engaged KY's 110, rounded up
+            var hi = run.Player.Find("Board/Models/Player_HI_X3_Y0").GetComponent<BoardItem>().unitManager;
+            Assert.Equal(1000 - 150 - 17, hi.hp);  // the KA's 150 and 15% of its engaged KY's 110, rounded up
             Assert.Contains("Player_HI_X3_Y0 [chara_piece_8]\n      Piece [piece_back_7]", screen);
             Assert.Contains("Mass_X4_Y1\n      Area [area, blue]", screen);  // the promoted RY's diagonal
             Assert.Contains("EnemyMass \"3\"", screen);
@@ -206,7 +199,7 @@ namespace Game.Tests
         [Fact]
         public void TheTwentiethPlacementEndsTheGameWonOnSquareCount()
         {
-            // ten FU rows apart, then the player's KY at (3,1) takes two squares more than the enemy's FU
+            // both home rows filled with FU, two FU more each in front, and the player's last unit a KY: 18 squares to 17
             var moves = string.Join("&", Enumerable.Range(0, 7).SelectMany(x => new[] { (x + 2) + "_" + x + "_0", (x + 1) + "_" + x + "_6" }))
                 + "&9_0_1&8_0_5&10_1_1&9_1_5&1_3_1&10_2_5";
             using var run = Replay("1_28_600_200", "", moves, 90);

@@ -22,13 +22,7 @@ namespace Player.Scenes
 
         static Sprite Art(string name) => new Sprite { name = name };
 
-        static T Sprite<T>(string name, GameObject parent, string sprite, bool active = true) where T : Component
-        {
-            var c = Obj<T>(name, parent, active);
-            if (c is SpriteRenderer r) r.sprite = Art(sprite);
-            if (c is Image i) i.sprite = Art(sprite);
-            return c;
-        }
+        static SpriteRenderer Renderer(string name, GameObject parent, string sprite, bool active = true) => Renderer(Obj(name, parent, active), sprite);
 
         static SpriteRenderer Renderer(GameObject on, string sprite, bool enabled = true)
         {
@@ -78,7 +72,7 @@ namespace Player.Scenes
             Set(board, "targetCamera", Obj<Camera>("Camera", boardRoot));
             var models = Obj("Models", boardRoot);
             Set(board, "models", models);
-            Set(board, "board2D", Sprite<SpriteRenderer>("Board2D", models, "board"));
+            Set(board, "board2D", Renderer("Board2D", models, "board"));
             Set(board, "baseMassEffect", Square(models));
             Set(board, "baseBoardItem", Unit(models));
             Set(board, "handPiece", Obj<SpriteRenderer>("HandPiece", models));
@@ -110,7 +104,6 @@ namespace Player.Scenes
             Button("Prev", kifu, () => board.KifuPrev(false));
             Set(info, "normalModeActiveObjes", new[] { speed.gameObject });
             Set(info, "movieModeActiveObjes", new[] { kifu });
-            Set(board, "debugList", new List<GameObject>());
 
             // ---- the hands ----
             Set(hands, "baseHandItemPlayer", Card("Hand", Obj("PlayerHand", canvas)));
@@ -128,8 +121,8 @@ namespace Player.Scenes
             var rounds = new List<Sprite>();
             for (int i = 1; i <= GameInfo.TurnMax; i++) rounds.Add(Art("round_" + i));
             Set(info, "animationTurnSpriteList", rounds);
-            Set(info, "turnAnimationWhite", Obj<Animator>("TurnAnimationPlayer", canvas));
-            Set(info, "turnAnimationBlack", Obj<Animator>("TurnAnimationEnemy", canvas));
+            Set(info, "turnAnimationWhite", Obj<Animator>("PlayerTurn", turnDialog));
+            Set(info, "turnAnimationBlack", Obj<Animator>("EnemyTurn", turnDialog));
             foreach (var kind in new[] { "battle", "pursue" })
             {
                 var dialog = OneShot(kind == "battle" ? "BattleStart" : "PursueStart", canvas, 0.8f);
@@ -201,8 +194,8 @@ namespace Player.Scenes
             var content = Obj("Content", root);
             Set(treasure, "content", content.transform);
             Set(treasure, "nonTreasure", Obj("NoTreasure", root, false));
-            var home = Button("Home", root, () => { }).gameObject.AddComponent<FooterManager>();
-            home.GetComponent<Button>().onClick.AddListener(home.GoHome);
+            var home = Obj<FooterManager>("Home", root);
+            home.gameObject.AddComponent<Button>().onClick.AddListener(home.GoHome);
             var jump = Obj<DialogTemp>("JumpDialog", treasure.gameObject);
             jump.dialog = Obj<DialogOpenClose>("Dialog", jump.gameObject, false);
             Set(jump, "texts", new Text[0]);
@@ -260,10 +253,10 @@ namespace Player.Scenes
             Set(me, "cover1Sprite", Art("cover_yellow"));
             Set(me, "cover2Sprite", Art("cover_green"));
             Set(me, "animations", go);
-            var area = Sprite<SpriteRenderer>("Area", go, "area", false);
+            var area = Renderer("Area", go, "area", false);
             Set(me, "colorSprite", area);
             Set(me, "colorSpriteAnimator", area.gameObject.AddComponent<Animator>());
-            Set(me, "enemyAttackCoverSprite", Sprite<SpriteRenderer>("EnemyCover", go, "enemyCover", false));
+            Set(me, "enemyAttackCoverSprite", Renderer("EnemyCover", go, "enemyCover", false));
             var flag = OneShot("Flag", go, 0.3f);
             Set(me, "flagAnimator", flag.AddComponent<Animator>());
             Set(me, "flagUpImage", flag.AddComponent<SpriteRenderer>());
