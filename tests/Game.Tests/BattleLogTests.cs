@@ -14,7 +14,7 @@ namespace Game.Tests
             + "~0_9_679_251&2_2_644_237&1_1_695_250&5_5_634_248&3_3_649_218&8_8_685_262&4_4_614_241&6_6_664_245&7_7_673_253&9_11_740_253&10_12_733_241&11_13_666_232"
             + "!1_4_0&1_3_6&2_5_0&5_2_6&5_6_0&3_1_6&0_5_1&4_0_6&3_4_1&6_3_5&9_4_2&7_2_5&8_6_1&2_1_5&6_5_2&8_4_4&7_6_2&12_6_4&10_6_3&9_5_4";
 
-        /// <summary>A player past the tutorial whose battles log logs, the Home scene loaded.</summary>
+        /// <summary>A player past the tutorial, with the battles that log posts, the Home scene loaded.</summary>
         static GameRun Home(System.Action<GameRun> log = null)
         {
             var run = GameRun.Start();
