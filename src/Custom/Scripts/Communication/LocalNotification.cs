@@ -1,3 +1,4 @@
+// Stand-in for the wrapper of the device's local-notification plugin (not in the code): it writes each call to the log.
 using UnityEngine;
 
 /// <summary>
