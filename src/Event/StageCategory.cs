@@ -3,7 +3,7 @@
 /// </summary>
 public enum StageCategory
 {
-	Normal = 0,
-	Item = 1,
-	Unit = 2,
+    Normal = 0,
+    Item = 1,
+    Unit = 2,
 }

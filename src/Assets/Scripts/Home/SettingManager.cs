@@ -1,5 +1,4 @@
 using System;
-using JALNEDOR;
 using JALNEDOR.Json;
 using UnityEngine;
 using UnityEngine.UI;
@@ -72,12 +71,14 @@ public class SettingManager : MonoBehaviour
         }, null, "generate_id", MainManager.User.GenerateId, "name", userName);
     }
 
+    /// <summary>Setting/GetTerms の応答</summary>
     [Serializable]
     public class TermsJson : JsonBase
     {
         public TermsDto termsDto;
     }
 
+    /// <summary>Setting/SetName の応答</summary>
     [Serializable]
     public class NameJson : JsonBase
     {

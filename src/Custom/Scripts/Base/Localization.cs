@@ -50,8 +50,7 @@ public static class Localization
 	private static Dictionary<string, string[]> Load()
 	{
 		var dic = new Dictionary<string, string[]>();
-		string dir = Path.GetDirectoryName(typeof(Localization).Assembly.Location) ?? System.AppContext.BaseDirectory;
-		string path = Path.Combine(dir, "Resources", "Localization.txt");
+		string path = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Localization.txt");
 		if (!File.Exists(path))
 		{
 			Debug.LogError("テキストの表がありません: " + path);

@@ -29,6 +29,7 @@ public class SceneChangeEffect : MonoBehaviour
 	/// </summary>
 	public class Loading : MonoBehaviour
 	{
+		/// <summary>表示の濃さ(MainManager がフェードさせる)</summary>
 		public CanvasGroup canvasGroup;
 	}
 }

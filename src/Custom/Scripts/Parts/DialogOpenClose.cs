@@ -5,19 +5,19 @@ using UnityEngine;
 /// </summary>
 public class DialogOpenClose : MonoBehaviour
 {
-    /// <summary>
-    /// ダイアログを開く(開いていても呼べる)
-    /// </summary>
-    public void Open()
-    {
-        gameObject.SetActive(true);
-    }
+	/// <summary>
+	/// ダイアログを開く(開いていても呼べる)
+	/// </summary>
+	public void Open()
+	{
+		gameObject.SetActive(true);
+	}
 
-    /// <summary>
-    /// ダイアログを閉じる
-    /// </summary>
-    public void Close()
-    {
-        gameObject.SetActive(false);
-    }
+	/// <summary>
+	/// ダイアログを閉じる
+	/// </summary>
+	public void Close()
+	{
+		gameObject.SetActive(false);
+	}
 }

@@ -22,8 +22,6 @@ public class MstCoin
 /// </summary>
 public struct RareDto
 {
-	public int id;
-
 	/// <summary>ユニットの上限レベル</summary>
 	public int maxLevel;
 
@@ -32,7 +30,6 @@ public struct RareDto
 
 	public RareDto(int id, int maxLevel, int num)
 	{
-		this.id = id;
 		this.maxLevel = maxLevel;
 		this.num = num;
 	}
@@ -98,16 +95,12 @@ public struct DeckRestrictionDto
 {
 	public int id;
 
-	/// <summary>駒の種類(PieceType)</summary>
-	public int type;
-
 	/// <summary>デッキに入れられる数(0:制限なし)</summary>
 	public int limit;
 
 	public DeckRestrictionDto(int id, int type, int limit)
 	{
 		this.id = id;
-		this.type = type;
 		this.limit = limit;
 	}
 }
@@ -117,18 +110,11 @@ public struct DeckRestrictionDto
 /// </summary>
 public struct UnitHaveMaxDto
 {
-	public int id;
-
 	/// <summary>所持できるユニット数</summary>
 	public int max;
 
-	/// <summary>次の解放に要るダイヤ(0:これ以上解放できない)</summary>
-	public int price;
-
 	public UnitHaveMaxDto(int id, int max, int price)
 	{
-		this.id = id;
 		this.max = max;
-		this.price = price;
 	}
 }

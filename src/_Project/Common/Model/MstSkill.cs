@@ -12,8 +12,6 @@ public class MstSkill
 	/// <summary>説明のキー(sd+ID)</summary>
 	public string skill_description;
 
-	/// <summary>スキルの分類(1～7、参照されない)</summary>
-	public int skill_type;
 	public int turn;
 	public int power;
 
@@ -29,7 +27,6 @@ public class MstSkill
 		this.id = id;
 		this.skill_name = skill_name;
 		this.skill_description = skill_description;
-		this.skill_type = skill_type;
 		this.turn = turn;
 		this.power = power;
 		this.effect_id = effect_id;
