@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Net.Http;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -96,10 +95,6 @@ namespace Game.Tests
             Assert.Contains("nameText \"Jiro\"", run.Player.Show());
         }
 
-        /// <summary>The Game scene's menu open or shut (auto-play waits while it is open); the scene wires no button to it yet, so this does what that button's SetActive would.</summary>
-        static void Menu(bool open) =>
-            ((UnityEngine.GameObject)typeof(BoardManager).GetField("menuObject", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(BoardManager.Instance)).SetActive(open);
-
         static string Score(string screen) => Regex.Match(screen, "Turn \"\\d+/10\"\n    PlayerMass \"\\d+\"\n    EnemyMass \"\\d+\"").Value;
 
         [Fact]
@@ -109,7 +104,7 @@ namespace Game.Tests
             run.Run("tap Canvas/BattleLog/Open", "tap Canvas/BattleLog/Dialog/Scroll/0/Watch", "tap Canvas/BattleLog/CheckDialog/Watch");
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.Equal(1, run.User.Missions[8]);  // the video mission
-            Menu(true);
+            run.Run("tap Canvas/Header/Menu");
             var screen = run.Run("wait 3", "show");
             Assert.Contains("Kifu\n      Next (button)\n      Prev (button)", screen);
             Assert.DoesNotContain("Speed (button)", screen);
@@ -118,7 +113,7 @@ namespace Game.Tests
             Assert.NotEqual(next, Score(run.Run("tap Canvas/Header/Kifu/Next", "wait 3", "show")));
             Assert.Equal(next, Score(run.Run("tap Canvas/Header/Kifu/Prev", "wait 3", "show")));
 
-            Menu(false);
+            run.Run("tap Canvas/Menu/Close");
             for (int i = 0; i < 30 && !screen.Contains("\n  Result\n"); i++) screen = run.Run("wait 5", "show");
             Assert.Contains("PlayerResult [result_win]\n    EnemyResult [result_lose]\n    PlayerMass \"23\"\n    EnemyMass \"7\"", screen);
             Assert.Single(run.User.Battles);

@@ -20,6 +20,21 @@ namespace Player.Scenes
             public void OnPointerDown(PointerEventData eventData) => onDown.Invoke();
         }
 
+        /// <summary>Stands in for a clip's animation events (AnimationEventCaller): one on its first frame, one on its last, as the object shows and hides.</summary>
+        public sealed class ClipEvents : MonoBehaviour
+        {
+            public UnityEvent onStart = new UnityEvent(), onEnd = new UnityEvent();
+            void OnEnable() => onStart.Invoke();
+            void OnDisable() => onEnd.Invoke();
+        }
+
+        static void OnClip(GameObject go, UnityAction start, UnityAction end)
+        {
+            var e = go.AddComponent<ClipEvents>();
+            if (start != null) e.onStart.AddListener(start);
+            if (end != null) e.onEnd.AddListener(end);
+        }
+
         static Sprite Art(string name) => new Sprite { name = name };
 
         static SpriteRenderer Renderer(string name, GameObject parent, string sprite, bool active = true) => Renderer(Obj(name, parent, active), sprite);
@@ -99,6 +114,9 @@ namespace Player.Scenes
             Set(info, "speedSprite", speedSprites);
             var menu = Obj("Menu", canvas, false);
             Set(board, "menuObject", menu);
+            Button("Menu", header, () => menu.SetActive(true));
+            Button("Resign", menu, () => { menu.SetActive(false); info.Resign(); });
+            Button("Close", menu, () => menu.SetActive(false));
             var kifu = Obj("Kifu", header, false);
             Button("Next", kifu, board.KifuNext);
             Button("Prev", kifu, () => board.KifuPrev(false));
@@ -110,10 +128,14 @@ namespace Player.Scenes
             Set(hands, "baseHandItemEnemy", Card("Hand", Obj("EnemyHand", canvas)));
 
             // ---- the animations the flow waits on ----
-            Set(info, "gameStartAnimation", OneShot("GameStart", canvas, 1f));
+            var gameStart = OneShot("GameStart", canvas, 1f);
+            Set(info, "gameStartAnimation", gameStart);
             Set(info, "tutorialGameStartAnimation", OneShot("TutorialGameStart", canvas, 1f));
             var turnDialog = OneShot("TurnDialog", canvas, 0.8f);
             Set(info, "turnDialogAnimation", turnDialog);
+            // the online match's ready mark at the end of the start and turn banners
+            OnClip(gameStart, null, info.NetPlaySetReady);
+            OnClip(turnDialog, null, info.NetPlaySetReady);
             Set(info, "animationTurnImage", Obj<Image>("Round", turnDialog));
             Set(info, "attackImage", Obj<Image>("Side", turnDialog));
             Set(info, "attackPlayerSprite", Art("turn_player"));
@@ -223,6 +245,9 @@ namespace Player.Scenes
             Set(info, "rewardObject", leagueReward);
             Set(info, "addCoinText", Obj<Text>("Coin", leagueReward));
             Set(info, "addSoulText", Obj<Text>("Soul", leagueReward));
+            OnClip(league, info.StartBukunAnimation, null);
+            var leagueHome = Obj<FooterManager>("Home", league);
+            leagueHome.gameObject.AddComponent<Button>().onClick.AddListener(leagueHome.GoHome);
 
             // ---- the tutorial's hints: a hint closes on OK and marks the square to drop the card on ----
             var tutorial = Obj("TutorialDialog", canvas, false);

@@ -30,7 +30,12 @@ namespace Player.Scenes
             Set(matching, "dialog", dialog);
             Set(matching, "myInfo", Obj<MatchingInfo>("MyInfo", dialog.gameObject));
             Set(matching, "enemyInfo", Obj<MatchingInfo>("EnemyInfo", dialog.gameObject));
+            Button("Cancel", dialog.gameObject, matching.Cancel);
             Set(home, "matchingManager", matching);
+            // the UNet manager (kept over scene loads; a second one, on coming back Home, removes itself) and its player prefab
+            var player = Engine.Prefab("NetworkPlayer");
+            player.AddComponent<NetworkPlayer>();
+            Obj<NetworkManagerCustom>("NetworkManager").playerPrefab = player;
 
             var footer = HeaderFooter.Build(canvas).footer;
             Set(home, "timeRewardManager", TimeReward(canvas, footer.gameObject));
