@@ -13,16 +13,6 @@ namespace Game.Tests
             + "~0_9_679_251&2_2_644_237&1_1_695_250&5_5_634_248&3_3_649_218&8_8_685_262&4_4_614_241&6_6_664_245&7_7_673_253&9_11_740_253&10_12_733_241&11_13_666_232"
             + "!1_4_0&1_3_6&2_5_0&5_2_6&5_6_0&3_1_6&0_5_1&4_0_6&3_4_1&6_3_5&9_4_2&7_2_5&8_6_1&2_1_5&6_5_2&8_4_4&7_6_2&12_6_4&10_6_3&9_5_4";
 
-        /// <summary>A player past the tutorial, with the battles that log posts, the Home scene loaded.</summary>
-        static GameRun Home(System.Action<GameRun> log = null)
-        {
-            var run = GameRun.Start();
-            run.User.Data.tutorial_progress = 4;
-            log?.Invoke(run);
-            run.Run("scene Home");
-            return run;
-        }
-
         /// <summary>Posts History/InsertHstBattle as BoardManager.SetResult does at the end of an online battle (the enemy: the data file's Hanako).</summary>
         static void Log(GameRun run, int result, int sente, int senteMass, int goteMass, string kifu = Kifu, string appVer = "1.2.0")
         {
@@ -39,7 +29,7 @@ namespace Game.Tests
         [Fact]
         public void LoggedBattlesShowInTheOwnListWithTheEnemyAndTheWonOnesInThePickedUpListWithoutNames()
         {
-            using var run = Home(r => { Log(r, 0, 0, 7, 23); Log(r, 1, 1, 5, 9, "", "1.1.10"); });
+            using var run = GameRun.Home(r => { Log(r, 0, 0, 7, 23); Log(r, 1, 1, 5, 9, "", "1.1.10"); });
             var screen = run.Run("tap Canvas/BattleLog/Open", "show");
             Assert.Contains("1\n          MyResult [log_win]\n          MyName \"\"\n          MyRank [league_rank_1]\n          MyBukun \"30\"\n          MyLeader (button) [chara_deckicon_1]\n"
                 + "          EnemyResult [log_lose]\n          EnemyName \"Hanako\"\n          EnemyRank [league_rank_2]\n          EnemyBukun \"150\"\n          EnemyLeader (button) [chara_deckicon_9]\n"
@@ -58,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void TheListDropsBattlesOfAppsBefore119AndShowsADrawOnBothSides()
         {
-            using var run = Home(r => { Log(r, 0, 0, 7, 23, appVer: "1.1.8"); Log(r, 2, 1, 12, 12, "", ""); });
+            using var run = GameRun.Home(r => { Log(r, 0, 0, 7, 23, appVer: "1.1.8"); Log(r, 2, 1, 12, 12, "", ""); });
             var screen = run.Run("tap Canvas/BattleLog/Open", "show");
             Assert.Contains("0\n          MyResult [log_draw]", screen);
             Assert.Contains("EnemyResult [log_draw]", screen);
@@ -69,7 +59,7 @@ namespace Game.Tests
         [Fact]
         public void AnEmptyLogOpensAnEmptyListAndTheNextOpenLoadsItAgain()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             var screen = run.Run("tap Canvas/BattleLog/Open", "show");
             Assert.Contains("  BattleLog\n    Open (button)\n    Dialog\n      Close (button)\n      Scroll\n  PicUp", screen);
 
@@ -80,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void ARowsLeadersOpenTheEnemysAndTheOwnProfileButNotFromThePickedUpList()
         {
-            using var run = Home(r => Log(r, 0, 0, 7, 23));
+            using var run = GameRun.Home(r => Log(r, 0, 0, 7, 23));
             run.Run("tap Canvas/PicUp/Open", "tap Canvas/PicUp/Dialog/Scroll/0/EnemyLeader");
             Assert.DoesNotContain("  Profile\n    MyProfile (button)\n    dialog", run.Player.Show());
 
@@ -100,7 +90,7 @@ namespace Game.Tests
         [Fact]
         public void ARowsWatchReplaysTheKifuStepByStepOrOnItsOwnToTheLoggedResultAndSendsNothing()
         {
-            using var run = Home(r => Log(r, 0, 0, 7, 23));
+            using var run = GameRun.Home(r => Log(r, 0, 0, 7, 23));
             run.Run("tap Canvas/BattleLog/Open", "tap Canvas/BattleLog/Dialog/Scroll/0/Watch", "tap Canvas/BattleLog/CheckDialog/Watch");
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
             Assert.Equal(1, run.User.Missions[8]);  // the video mission

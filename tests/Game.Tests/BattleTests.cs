@@ -10,9 +10,8 @@ namespace Game.Tests
         /// <summary>A player past the tutorial at the Event scene (Home first, which loads the deck), that category's stage list open.</summary>
         static GameRun AtStages(string category)
         {
-            var run = GameRun.Start();
-            run.User.Data.tutorial_progress = 4;
-            run.Run("scene Home", "tap Canvas/Footer/Event", "tap Canvas/Event/" + category);
+            var run = GameRun.Home();
+            run.Run("tap Canvas/Footer/Event", "tap Canvas/Event/" + category);
             return run;
         }
 

@@ -32,6 +32,16 @@ namespace Game.Tests
             return run;
         }
 
+        /// <summary>Started, the tutorial done on the server, then (after before) the Home scene loaded.</summary>
+        public static GameRun Home(Action<GameRun> before = null)
+        {
+            var run = Start();
+            run.User.Data.tutorial_progress = 4;
+            before?.Invoke(run);
+            run.Run("scene Home");
+            return run;
+        }
+
         public void StartServer() => Server = GameServerHost.Start(Url);
 
         /// <summary>The app started again on the same phone (same data folder).</summary>

@@ -13,16 +13,6 @@ namespace Game.Tests
     /// <summary>The header, the footer and the Home dialogs.</summary>
     public class HeaderTests
     {
-        /// <summary>A started game whose tutorial is done, the Home scene loaded.</summary>
-        static GameRun Home(Action<User> before = null)
-        {
-            var run = GameRun.Start();
-            run.User.Data.tutorial_progress = 4;
-            before?.Invoke(run.User);
-            run.Run("scene Home");
-            return run;
-        }
-
         /// <summary>What the Texts or InputFields at Canvas/dir/each name show.</summary>
         static string[] At(GameRun run, string dir, params string[] names) => names.Select(n => run.Player.Find("Canvas/" + dir + "/" + n))
             .Select(go => go.GetComponent<Text>()?.text ?? go.GetComponent<InputField>().text).ToArray();
@@ -48,7 +38,7 @@ namespace Game.Tests
         [Fact]
         public void CoinsForDiamondsAndWithTooFewDiamondsNothingIsSent()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("tap Canvas/Header/Shop");
             Assert.Equal(new[] { "1000", "7" }, At(run, "Header/shopDialog/Coin1", "itemNum", "itemValue"));
             run.Run("tap Canvas/Header/shopDialog/Coin1", "tap Canvas/Header/checkDialog/Buy");
@@ -64,7 +54,7 @@ namespace Game.Tests
         [Fact]
         public void TheStoreListsSixProductsAnUnpaidPurchaseAddsNothingAndAPaidOneAddsTheDiamonds()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("tap Canvas/Header/Shop");
             Assert.Equal(new[] { "￥120", "￥12200" }, At(run, "Header/shopDialog", "com.example.boardgame.diamond_1/itemValue", "com.example.boardgame.diamond_6/itemValue"));
 
@@ -85,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void EachFooterButtonLoadsItsScene()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             Assert.Contains("Home (button) [footer_home_off]", run.Player.Show());
             foreach (var scene in new[] { "Event", "Deck", "Home", "Gacha", "Shop" })
             {
@@ -97,7 +87,7 @@ namespace Game.Tests
         [Fact]
         public void LeagueShowsTheSeasonAndALeagueChangeShowsOnceAndIsCleared()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("tap Canvas/League/Open");
             Assert.Contains("～", At(run, "League/dialog", "seasonText")[0]);
             Assert.Equal(new[] { "100", "-" }, At(run, "League/dialog", "upBorderText", "downBorderText"));
@@ -146,7 +136,7 @@ namespace Game.Tests
         [Fact]
         public void ProfileShowsTheOwnAndAnotherUsersFromARankingRow()
         {
-            using var run = Home(u => (u.Data.bukun, u.Data.best_winning) = (10, 3));
+            using var run = GameRun.Home(r => (r.User.Data.bukun, r.User.Data.best_winning) = (10, 3));
             Other("Hana", 80).Data.battle_total_win_count = 7;
             run.Run("tap Canvas/Ranking/Open", "tap Canvas/Ranking/rankingDialog/infiniteScroll/0");
             Assert.Equal(new[] { "Hana", "80", "7" }, At(run, "Profile/dialog", "nameText", "bukunText", "battleCountText"));
@@ -158,7 +148,7 @@ namespace Game.Tests
         [Fact]
         public void HelpListsItsPagesAndOpensOne()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("tap Canvas/Help/Open");
             Assert.Equal("ヘルプ9", At(run, "Help/dialog/infiniteScroll/8", "title")[0]);
             run.Run("tap Canvas/Help/dialog/infiniteScroll/2");
@@ -168,7 +158,7 @@ namespace Game.Tests
         [Fact]
         public void DeviceChangeTakesOverTheUserAndAWrongCodeIsRefused()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             var first = run.User;
             run.Run("tap Canvas/DeviceChange/Issue");
             var (id, code) = (first.PublicId, first.ChangeCode);
@@ -204,7 +194,7 @@ namespace Game.Tests
         [Fact]
         public void TheBackKeyOpensTheExitDialogAndYesQuits()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("key Escape");
             Assert.Contains("exitDialog", run.Player.Show());
             Assert.Contains("(the game quit)", run.Run("tap Canvas/Exit/exitDialog/Yes"));
@@ -214,7 +204,7 @@ namespace Game.Tests
         [Fact]
         public void TheRateDialogOpensAfterTheCountAndLaterCountsAgainThenRateOpensTheStore()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("scene Home");
             Assert.DoesNotContain("dialog1", run.Player.Show());
             run.Run("scene Home", "tap Canvas/Rate/dialog1/Yes");
@@ -230,7 +220,7 @@ namespace Game.Tests
         [Fact]
         public void TheSecondRateDialogSendsItsTextAndTheMailFormOpensAMailto()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("scene Home", "scene Home", "tap Canvas/Rate/dialog1/No", "tap Canvas/Rate/dialog2/Send");
             Assert.Contains("dialog2", run.Player.Show());
             run.Run("type Canvas/Rate/dialog2/inputField \"More stages please\"", "tap Canvas/Rate/dialog2/Send");

@@ -8,22 +8,12 @@ namespace Game.Tests
 {
     public class HomeTests
     {
-        /// <summary>A started game whose tutorial is done, the Home scene loaded (its auto-opened news and bonus left open).</summary>
-        static GameRun Home(Action<User> before = null)
-        {
-            var run = GameRun.Start();
-            run.User.Data.tutorial_progress = 4;
-            before?.Invoke(run.User);
-            run.Run("scene Home");
-            return run;
-        }
-
         static int Gets(User u, DataManager.GetType type) => u.ItemLog.Count(x => x["get_type"] == ((int)type).ToString());
 
         [Fact]
         public void HomeLoadShowsLeaderNewsBadgesBonusAndTimer()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             var screen = run.Player.Show();
             Assert.Contains("Character [chara_1]", screen);
             Assert.Contains("Title \"サービス開始\"", screen);
@@ -58,7 +48,7 @@ namespace Game.Tests
         [Fact]
         public void ReadingNewsMarksItOnTheServerAndTheMarkStays()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             var screen = run.Run("tap Canvas/News/NewsDialog/Scroll/1/Open", "show");
             Assert.Contains("Message \"初回半額！\"", screen);
             Assert.Equal(new[] { 2 }, run.User.ReadNews);
@@ -70,7 +60,7 @@ namespace Game.Tests
         [Fact]
         public void PresentsAreReceivedOneOrFiftyACallAndNotTwice()
         {
-            using var run = Home(u => { for (int i = 0; i < 60; i++) GameServerHost.State.AddPresent(u, 1, 1, 10, "t", "t"); });
+            using var run = GameRun.Home(r => { for (int i = 0; i < 60; i++) GameServerHost.State.AddPresent(r.User, 1, 1, 10, "t", "t"); });
             var u = run.User;
             int units = u.Units.Count, coin = u.Data.coin;
             var screen = run.Run("tap Canvas/Present/PresentButton", "tap Canvas/Present/PresentDialog/Scroll/1/Get", "tap Canvas/Present/CheckDialog/Get", "show");
@@ -90,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void ClearedMissionsPayTheirRewardFromTheNormalAndTheDailyList()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             run.Run("call MissionManager.MissionClear Gacha", "scene Home", "tap Canvas/Mission/MissionButton");
             var screen = run.Run("tap Canvas/Mission/MissionDialog/Scroll/3/Get", "tap Canvas/Mission/PresentGetDialog/Get", "show");
             Assert.Contains("coinNum \"11000\"", screen);
@@ -108,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void LoginBonusShowsOnTheFirstHomeOfADayAndTheSecondDayClearsTheLoginMission()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             GameServerHost.State.Clock = TimeSpan.FromDays(1);
             var screen = run.Run("scene Home", "show");
             Assert.Contains("Today [ticket]\n      TodayNum \"x2\"\n      Next [soul]\n      NextNum \"x100\"", screen);
@@ -119,7 +109,7 @@ namespace Game.Tests
         [Fact]
         public void TimeRewardIsTakenWhenTheCountdownHasRunOutAndRefusedBefore()
         {
-            using var run = Home();
+            using var run = GameRun.Home();
             var u = run.User;
             run.Run("tap Canvas/TimeReward/TimeRewardButton");
             Assert.Equal(3, Gets(u, DataManager.GetType.TimeReward));

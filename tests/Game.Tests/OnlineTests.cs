@@ -12,9 +12,8 @@ namespace Game.Tests
         /// <summary>Home (the tutorial done) and Play tapped: the matching dialog open, the host waiting for a human (20 s).</summary>
         static GameRun Matching()
         {
-            var run = GameRun.Start();
-            run.User.Data.tutorial_progress = 4;
-            run.Run("scene Home", "tap Canvas/Home/Play");
+            var run = GameRun.Home();
+            run.Run("tap Canvas/Home/Play");
             return run;
         }
 
