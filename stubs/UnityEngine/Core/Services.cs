@@ -257,6 +257,12 @@ namespace UnityEngine
         public static float value => (float)s_Rng.NextDouble();
     }
 
+    /// <summary>A text asset: Resources/&lt;path&gt;.txt beside the game.</summary>
+    public sealed class TextAsset : Object
+    {
+        public string text { get; internal set; }
+    }
+
     public static class Resources
     {
         static readonly Dictionary<(string, Type), Object> s_Cache = new Dictionary<(string, Type), Object>();
@@ -282,6 +288,11 @@ namespace UnityEngine
             var name = path.Substring(path.LastIndexOf('/') + 1);
             var dir = Path.Combine(AppContext.BaseDirectory, "Resources");
             if (type.IsAbstract) return null;
+            if (type == typeof(TextAsset))
+            {
+                var text = Path.Combine(dir, path + ".txt");
+                return File.Exists(text) ? new TextAsset { name = name, text = File.ReadAllText(text) } : null;
+            }
             if (typeof(ScriptableObject).IsAssignableFrom(type))
             {
                 var so = ScriptableObject.CreateInstance(type);
@@ -305,9 +316,8 @@ namespace UnityEngine
     {
         internal static void Overwrite(string json, object target)
         {
-            var from = typeof(Object).Assembly.GetType("UnityEngine.JsonUtility")?.GetMethod("FromJsonOverwrite", new[] { typeof(string), typeof(object) });
-            try { from?.Invoke(null, new object[] { json, target }); }
-            catch (Exception e) { Debug.LogWarning("JsonUtility.FromJsonOverwrite: " + (e.InnerException ?? e).Message); }
+            try { JsonUtility.FromJsonOverwrite(json, target); }
+            catch (Exception e) { Debug.LogWarning("JsonUtility.FromJsonOverwrite: " + e.Message); }
             using var doc = System.Text.Json.JsonDocument.Parse(json);
             for (var t = target.GetType(); t != null && t != typeof(ScriptableObject); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

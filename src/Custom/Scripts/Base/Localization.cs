@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 /// <summary>
@@ -50,16 +49,16 @@ public static class Localization
 	private static Dictionary<string, string[]> Load()
 	{
 		var dic = new Dictionary<string, string[]>();
-		string path = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Localization.txt");
-		if (!File.Exists(path))
+		var asset = Resources.Load<TextAsset>("Localization");
+		if (asset == null)
 		{
-			Debug.LogError("テキストの表がありません: " + path);
+			Debug.LogError("テキストの表がありません: Resources/Localization");
 			return dic;
 		}
 
-		foreach (string line in File.ReadAllLines(path))
+		foreach (string line in asset.text.Split('\n'))
 		{
-			string[] cols = line.Split('\t');
+			string[] cols = line.TrimEnd('\r').Split('\t');
 			if (cols.Length >= 3)
 			{
 				dic[cols[0]] = new string[] { cols[1].Replace("\\n", "\n"), cols[2].Replace("\\n", "\n") };
