@@ -16,14 +16,10 @@ public class InfiniteScroll : UIBehaviour
     public OnItemPositionChange onUpdateItem = new OnItemPositionChange();
 
     private readonly List<GameObject> m_Items = new List<GameObject>();
-    private int m_Count;
-    private int m_First;
 
     /// <summary>Shows a list of count entries from its top: the pooled items get the indexes 0.. (an index at or past count is the callback's to hide).</summary>
     public void Create(int count, float x = 0f)
     {
-        m_Count = count;
-        m_First = 0;
         if (m_Items.Count == 0 && itemPrototype != null)
         {
             itemPrototype.SetActive(false);
@@ -34,23 +30,11 @@ public class InfiniteScroll : UIBehaviour
                 m_Items.Add(item);
             }
         }
-        Refill();
-    }
-
-    /// <summary>Scrolls so that the first pooled item shows that index, as a drag of the list would; the pool is filled again.</summary>
-    public void ScrollTo(int first)
-    {
-        m_First = Mathf.Clamp(first, 0, Math.Max(0, m_Count - m_Items.Count));
-        Refill();
-    }
-
-    private void Refill()
-    {
         for (int i = 0; i < m_Items.Count; i++)
         {
             if (m_Items[i] == null) continue;
             m_Items[i].SetActive(true);
-            onUpdateItem.Invoke(m_First + i, m_Items[i]);
+            onUpdateItem.Invoke(i, m_Items[i]);
         }
     }
 }

@@ -45,14 +45,6 @@ namespace UnityEngine.StandIn
             NetworkManager.singleton.OnServerDisconnect(conn);
         }
 
-        /// <summary>Sets a [SyncVar] field as the server would: its hook (if any) runs first with the new value, then the field is set.</summary>
-        public static void SetSyncVar(NetworkBehaviour behaviour, string field, object value)
-        {
-            FieldInfo f = Field(behaviour.GetType(), field) ?? throw new ArgumentException("No field " + field + " on " + behaviour.GetType().Name);
-            RunHook(behaviour, f, value);
-            f.SetValue(behaviour, value);
-        }
-
         /// <summary>Runs a [Command] or [ClientRpc] method of that object here, as the other side's call reaches this host; the [SyncVar]s it changes fire their hooks.</summary>
         public static object Call(NetworkBehaviour behaviour, string method, params object[] args)
         {
@@ -79,16 +71,6 @@ namespace UnityEngine.StandIn
                 b.Key.SetValue(behaviour, now);
             }
             return result;
-        }
-
-        private static FieldInfo Field(Type type, string name)
-        {
-            for (Type t = type; t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Members | BindingFlags.DeclaredOnly);
-                if (f != null) return f;
-            }
-            return null;
         }
 
         private static IEnumerable<FieldInfo> SyncVars(Type type)

@@ -137,9 +137,6 @@ namespace UnityEngine.StandIn
         public static IEnumerable<GameObject> RootObjects() =>
             Runtime.Roots(Runtime.DontDestroy).Concat(Runtime.Active != null ? Runtime.Roots(Runtime.Active) : Enumerable.Empty<GameObject>()).ToList();
 
-        /// <summary>The components on an object, its RectTransform first.</summary>
-        public static IEnumerable<Component> ComponentsOf(GameObject go) => go.m_Components.Where(c => !c.m_Destroyed).ToList();
-
         /// <summary>A key pressed for the next frame (Input.GetKeyDown/GetKey), released on the frame after (GetKeyUp).</summary>
         public static void PressKey(KeyCode key) => Input.Press(key);
 
@@ -157,9 +154,6 @@ namespace UnityEngine.StandIn
 
         /// <summary>Whenever this object (or a clone of it) becomes active, it switches itself off after that much game time, as a short blank clip would.</summary>
         public static void OneShot(GameObject go, float seconds = 0.3f) => Runtime.OneShot(go, seconds);
-
-        /// <summary>The app goes to the background (true) or comes back (false): OnApplicationPause on every active script.</summary>
-        public static void Pause(bool paused) => Runtime.Broadcast("OnApplicationPause", paused);
 
         internal static void OnUrlOpened(string url) => UrlOpened?.Invoke(url);
     }
