@@ -95,7 +95,7 @@ namespace Game.Tests
         public void TheOpeningStartsTheTutorialBattleWhoseEndMovesTheProgressOnToHome()
         {
             using var run = GameRun.Start();
-            run.Run("call MainManager.GetUserUnitItem", "scene Opening", "call OpeningManager.MojiAnimationFinish");
+            run.Run("call MainManager.GetUserUnitItem", "scene Opening");  // the story text's clip opens the reward by itself
             Assert.Contains("Coin \"x10000\"", run.Player.Show());
             run.Run("tap Opening/RewardDialog/Start");
             Assert.Equal(1, run.User.Data.tutorial_progress);

@@ -137,12 +137,10 @@ namespace Game.Tests
             Status(run, List + "[1]");
             Do(run, "tap Canvas/StatusDialog/Upgrade", "tap Canvas/UpgradeDialog/Materials/Plus5");
             Assert.Contains("unitLv \"<color=#F2B015FF>MAX</color>\"", Do(run, "show"));
-            Do(run, "tap Canvas/UpgradeDialog/Upgrade");
-            Assert.Contains("PlusAtk \"(+46)\"", Do(run, "call UpgradeAnimation.UpdateLevelText", "show"));
-            Assert.Contains("UserLevelUp", Do(run, "call UpgradeAnimation.Finish", "show"));
+            screen = Do(run, "tap Canvas/UpgradeDialog/Upgrade", "show");  // the effect's and the user level-up's clips run to their ends
             Assert.Equal(5, unit.level);
             Assert.Equal(10000 - 8332, run.User.Data.coin);
-            screen = Do(run, "call AnimationEnd.End", "show");
+            Assert.Contains("Level \"LvMAX\"", screen);
             Assert.Contains("UpgradeCover", screen);
             Assert.DoesNotContain("UpgradeDialog", screen);
         }
@@ -163,9 +161,10 @@ namespace Game.Tests
             run.Run("scene Home", "scene Deck");
             Status(run, List + "[2]");
             Do(run, "tap Canvas/StatusDialog/Evolution", "tap Canvas/Evolution/Start/Normal", "tap Canvas/Evolution/Second/EvoScroll/NormalPage/Evolve",
-                "tap Canvas/Evolution/EvolutionCheck/OK", "call EvolutionAnimation.Chenge");
-            Assert.Contains("unitName \"" + Localization.GetText("u49"), Do(run, "show"));
-            Do(run, "call EvolutionAnimation.AnimationFinish");
+                "tap Canvas/Evolution/EvolutionCheck/OK");
+            screen = Do(run, "show");
+            Assert.Contains("unitName \"" + Localization.GetText("u49"), screen);
+            Assert.Contains("EvolutionAnimation\n  UnitSale", screen);  // the clip closed its dialog
             Assert.Equal((49, 1), (unit.unitId, unit.level));
             Assert.Equal((0, 0, 10000 - 300), (run.User.ItemNum(6), run.User.ItemNum(22), run.User.Data.coin));
         }

@@ -98,10 +98,10 @@ namespace Game.Tests
             Assert.Equal("", run.User.Data.league_change);
             Assert.Equal(new[] { "昇格ライン", "100", "120", "x30" },
                 At(run, "League/resultDialog", "resultBorderText", "resultBorderNumText", "resultBukunText", "rewardParent/rewardNum"));
-            Assert.Contains("resultRankImage [league_rank_1]", run.Player.Show());
-            run.Run("call LeagueManager.ChangeRank", "call LeagueManager.ShowPresent", "call LeagueManager.ShowOK");
-            Assert.Contains("resultRankImage [league_rank_2]", run.Player.Show());
-            run.Run("tap Canvas/League/resultDialog/btOK/OK", "scene Home");
+            Assert.Contains("resultRankImage [league_rank_2]\n      rewardParent", run.Player.Show());  // the result's clips run by themselves
+            run.Run("tap Canvas/League/resultDialog/btOK/OK");
+            Assert.DoesNotContain("resultDialog", run.Player.Show());
+            run.Run("scene Home");
             Assert.DoesNotContain("resultDialog", run.Player.Show());
         }
 

@@ -1,7 +1,7 @@
 // Stands in for the "Deck" scene (build index 3): deck editing and the unit dialogs.
 // Animation events: the upgrade effect's clip calls UpgradeAnimation.UpdateLevelText and Finish, the user level-up clip
-// AnimationEnd.End, the evolution clip EvolutionAnimation.Chenge and AnimationFinish. No clip runs here and the code waits
-// on those calls, so the player fires them with `call TYPE.METHOD` where the clip would (the effect stays open until then).
+// AnimationEnd.End (once each time it loops), the evolution clip EvolutionAnimation.Chenge and AnimationFinish; each clip
+// stands in as SceneKit.Clip on the object that plays it, firing its events by itself while the object shows.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
@@ -201,10 +201,13 @@ namespace Player.Scenes
             Set(anim, "plusAtk", Obj<Text>("PlusAtk", anim.gameObject));
             Set(upgrade, "upgradeEffectDialog", effect);
             Set(upgrade, "upgradeAnimation", anim);
+            Clip(anim.gameObject, 0.5f, anim.UpdateLevelText, anim.Finish);
             var levelUp = Obj<DialogOpenClose>("UserLevelUp", u, false);
             Set(upgrade, "userLevelUpDialog", levelUp);
             Set(upgrade, "userLevelUpText", Obj<Text>("Level", levelUp.gameObject));
-            Set(upgrade, "userLevelUpAnimation", Obj<AnimationEnd>("Animation", levelUp.gameObject));
+            var end = Obj<AnimationEnd>("Animation", levelUp.gameObject);
+            Set(upgrade, "userLevelUpAnimation", end);
+            Clip(end.gameObject, 0.5f, end.End).loop = true;
         }
 
         static void Evolution(Shared s, EvolutionController evolution)
@@ -265,6 +268,7 @@ namespace Player.Scenes
             Set(anim, "unitInfoDialog", Obj<UnitInfoDialog>("UnitInfo", dialog));
             Set(anim, "normalObjes", new[] { Obj("NormalEffect", dialog) });
             Set(anim, "itanObjes", new[] { Obj("ItanEffect", dialog) });
+            Clip(dialog, 0.5f, anim.Chenge, anim.AnimationFinish);
             Set(evolution, "evolutionAnimation", anim);
         }
 

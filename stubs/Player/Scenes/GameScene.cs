@@ -20,21 +20,6 @@ namespace Player.Scenes
             public void OnPointerDown(PointerEventData eventData) => onDown.Invoke();
         }
 
-        /// <summary>Stands in for a clip's animation events (AnimationEventCaller): one on its first frame, one on its last, as the object shows and hides.</summary>
-        public sealed class ClipEvents : MonoBehaviour
-        {
-            public UnityEvent onStart = new UnityEvent(), onEnd = new UnityEvent();
-            void OnEnable() => onStart.Invoke();
-            void OnDisable() => onEnd.Invoke();
-        }
-
-        static void OnClip(GameObject go, UnityAction start, UnityAction end)
-        {
-            var e = go.AddComponent<ClipEvents>();
-            if (start != null) e.onStart.AddListener(start);
-            if (end != null) e.onEnd.AddListener(end);
-        }
-
         static Sprite Art(string name) => new Sprite { name = name };
 
         static SpriteRenderer Renderer(string name, GameObject parent, string sprite, bool active = true) => Renderer(Obj(name, parent, active), sprite);

@@ -1,4 +1,5 @@
 // Stands in for the Home scene's dialogs that the header and the home buttons open (league, ranking, profile, help, device change, exit, rate).
+// Animation events: the league result's clip calls LeagueManager.ChangeRank and ShowPresent, the reward's pop clip ShowOK (SceneKit.Clip).
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -61,10 +62,13 @@ namespace Player.Scenes
             foreach (var f in new[] { "resultSeasonText", "resultBorderText", "resultBorderNumText", "resultBukunText" }) Put<Text>(league, f, result);
             Put<Image>(league, "resultImage", result);
             Put<Image>(league, "resultRankImage", result);
-            var reward = Obj("rewardParent", result);
+            // the result's clip changes the rank, then shows the reward (ShowPresent); the reward's pop clip shows OK
+            Clip(result, 0.5f, league.ChangeRank, league.ShowPresent);
+            var reward = Obj("rewardParent", result, false);
             Set(league, "rewardParent", reward);
             Put<Image>(league, "rewardImage", reward);
             Put<Text>(league, "rewardNum", reward);
+            Clip(reward, 0.5f, league.ShowOK);
             Set(league, "popAnimation", Obj("popAnimation", result, false));
             var ok = Obj("btOK", result, false);
             Set(league, "btOK", ok);

@@ -1,4 +1,5 @@
 // Stands in for the "Opening" scene (build index 9): the opening before the tutorial battle.
+// Animation events: the story text's clip (SceneKit.Clip) opens the reward dialog at its end.
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -14,8 +15,10 @@ namespace Player.Scenes
         {
             var opening = Obj<OpeningManager>("Opening");
             var go = opening.gameObject;
-            // the story text whose animation ends in OpeningManager.MojiAnimationFinish (an animation event)
-            Obj<Text>("Story", go).text = "戦国の世、陣取り合戦が始まる…";
+            // the story text whose clip ends in OpeningManager.MojiAnimationFinish (an animation event)
+            var story = Obj<Text>("Story", go);
+            story.text = "戦国の世、陣取り合戦が始まる…";
+            Clip(story.gameObject, 2f, opening.MojiAnimationFinish);
             var reward = Obj<DialogOpenClose>("RewardDialog", go, false);
             Set(opening, "rewardDialog", reward);
             Set(opening, "coinText", new[] { Obj<Text>("Coin", reward.gameObject) });
