@@ -218,13 +218,16 @@ namespace GameServer
                     userUnitDto = new UnitDto { unitId = (int)leader[0], level = (int)leader[1] },
                 };
             });
-            // The opponent: another user the server holds with a full deck, else one of the data file's.
+            // The opponent: the user whose public id is posted (a human's match), else another user the server holds
+            // with a full deck, else one of the data file's.
             api("Data/GetMatching", r =>
             {
                 var u = r.User;
                 var mine = u.DeckUnits();
                 if (mine.Count < 12) throw new Refusal("the deck needs 12 units");
-                var others = r.S.Users.Where(x => x != u && x.DeckUnits().Count >= 12).ToList();
+                var id = r.Str("enemy_public_id");
+                var others = r.S.Users.Where(x => x != u && (id == "" ? x.DeckUnits().Count >= 12 : x.PublicId == id)).ToList();
+                if (id != "" && others.Count == 0) throw new Refusal("unknown user");
                 if (others.Count > 0)
                 {
                     var o = others[r.S.Rng.Next(others.Count)];

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using GameServer;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -17,11 +18,10 @@ namespace Game.Tests
             return run;
         }
 
-        /// <summary>A human joins the waiting host, sends its id and, once the battle has started, its first ready mark.</summary>
-        static NetworkPlayer Human(GameRun run)
+        /// <summary>A human, that user of the server, joins the waiting host with its public id; the battle starts.</summary>
+        static NetworkPlayer Human(GameRun run, GameServer.User user)
         {
-            var remote = NetworkStandIn.JoinRemotePlayer().GetComponent<NetworkPlayer>();
-            NetworkStandIn.Call(remote, "CmdId", "700000001");
+            var remote = NetworkStandIn.JoinRemotePlayer(user.PublicId).GetComponent<NetworkPlayer>();
             run.Run("wait 3");
             return remote;
         }
@@ -75,24 +75,35 @@ namespace Game.Tests
         public void AgainstAHumanTheMovesGoBothWaysAndTheirResignIsAWinSentToTheServer()
         {
             using var run = Matching();
-            var remote = Human(run);
+            var s = GameServerHost.State;
+            s.Register("en", "", "");  // another user with a full deck: the server's pick, were the id not posted
+            var them = s.Register("en", "", "");
+            them.Data.name = "Jiro";
+            them.DeckList[0] = string.Join(",", GameServer.User.Ids(them.DeckList[0]).AsEnumerable().Reverse());
+            var deck = them.DeckUnits().Select(u => u.unitId).ToArray();
+            s.Rng = new System.Random(1);  // whose first pick of two is the first
+            var remote = NetworkStandIn.JoinRemotePlayer(them.PublicId).GetComponent<NetworkPlayer>();
+            run.Run("wait 1");
+            Assert.Matches("EnemyInfo\n        unitImage \\[chara_" + deck[0] + "\\]\n.*\n        nameText \"Jiro\"", run.Player.Show());
+            run.Run("wait 2");
             Assert.True(BoardManager.NetPlay && !BoardManager.NetCPU && NetworkManagerCustom.Instance.isWhite);  // the match's host moves first
             Assert.Equal(SaveData.PublicId, NetworkPlayer.Instance.id);
             run.Run("wait 2");
             Assert.Contains("RestTime \"30sec\"", run.Player.Show());  // the clock waits for their ready mark
             NetworkStandIn.Call(remote, "CmdReady", true);
             run.Run("wait 2");
-            Assert.DoesNotContain("RestTime \"30sec\"", run.Player.Show());
-
             var screen = run.Player.Show();
+            Assert.DoesNotContain("RestTime \"30sec\"", screen);
+            Assert.Contains("EnemyName \"Jiro\"\n    EnemyLeader [chara_" + deck[0] + "]", screen);
+            Assert.Equal(deck, Regex.Matches(screen.Substring(screen.IndexOf("\n  EnemyHand\n")), @"^      Chara \[chara_deckicon_(\d+)\]", RegexOptions.Multiline).Select(m => int.Parse(m.Groups[1].Value)));
+
             run.Run("drag Canvas/PlayerHand/" + Card(screen) + " Board/Models/Mass_X3_Y0");
             var sent = (string)typeof(NetworkPlayer).GetField("posMove", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(NetworkPlayer.Instance);
             Assert.EndsWith("_3_0", sent);
             NetworkStandIn.Call(remote, "CmdPosMove", "5_3_6");  // their move: the unit of index 5 to (3,6)
             NetworkStandIn.Call(remote, "CmdReady", false);
             run.Run("wait 3");
-            var unit = DataManager.DataJson.enemyUnitList.Single(u => u.index == 5).unitId;
-            Assert.Matches("Enemy_\\w+_X3_Y6 \\[chara_piece_" + unit + "\\]", run.Player.Show());
+            Assert.Matches("Enemy_\\w+_X3_Y6 \\[chara_piece_" + deck[5] + "\\]", run.Player.Show());
 
             NetworkStandIn.Call(remote, "CmdReady", true);
             NetworkStandIn.Call(remote, "CmdResign");
@@ -101,7 +112,7 @@ namespace Game.Tests
             Assert.Contains(Result(0), screen);
             Assert.Contains("Notification", screen);
             var battle = run.User.Battles.Single();
-            Assert.Equal((0, 1), (battle.result, battle.sente));
+            Assert.Equal((0, 1, them.Id, "Jiro"), (battle.result, battle.sente, battle.enemy_id, battle.enemy_name));
             Assert.EndsWith(sent + "&5_3_6", battle.kifu);
             run.Run("tap Canvas/Result/Next");
             Assert.Contains("Result [result_win]", run.Player.Show());
@@ -112,7 +123,7 @@ namespace Game.Tests
         public void TheOpponentDroppingMidMatchIsAWin()
         {
             using var run = Matching();
-            Human(run);
+            Human(run, GameServerHost.State.Register("en", "", ""));
             NetworkStandIn.RemoteLeaves();
             run.Run("wait 2");
             Assert.Contains(Result(0), run.Player.Show());

@@ -19,8 +19,8 @@ namespace UnityEngine.StandIn
             Engine.Resetting += () => Remote = null;
         }
 
-        /// <summary>The other side joins the running host: OnServerConnect, then OnServerAddPlayer makes its (non-local) player object, which is returned.</summary>
-        public static GameObject JoinRemotePlayer()
+        /// <summary>The other side joins the running host: OnServerConnect, then OnServerAddPlayer makes its (non-local) player object, whose CmdId sends that public id as the other phone's player does on start; the object is returned.</summary>
+        public static GameObject JoinRemotePlayer(string publicId)
         {
             NetworkManager manager = NetworkManager.singleton;
             if (manager == null || !NetworkServer.active) throw new InvalidOperationException("No UNet host is running.");
@@ -30,7 +30,9 @@ namespace UnityEngine.StandIn
             manager.OnServerAddPlayer(conn, 0);
             foreach (var p in NetworkServer.s_Players)
             {
-                if (p.Key == conn) return p.Value;
+                if (p.Key != conn) continue;
+                foreach (var b in p.Value.GetComponents<NetworkBehaviour>()) Call(b, "CmdId", publicId);
+                return p.Value;
             }
             return null;
         }

@@ -97,6 +97,11 @@ public class NetworkManagerCustom : NetworkManager {
         }
         // 人が相手なら対戦を作った側が先手
         isWhite = netCPU ? Random.Range(0, 2) == 0 : NetworkServer.active;
+        // 人が相手ならその公開 ID が届くまで待つ
+        NetworkPlayer enemy = netCPU ? null : NetworkPlayerList.Find(p => !p.isLocalPlayer);
+        while (enemy != null && enemy.id == string.Empty) {
+            yield return null;
+        }
 
         MatchingManager m = matchingManager;
         new JsonController<DataJson>(JALNEDOR.Url.Data("GetMatching"), (j) => {
@@ -112,7 +117,7 @@ public class NetworkManagerCustom : NetworkManager {
             DataManager.DataJson = j;
             m.SetEnemy(j);
             StartCoroutine(StartGame(netCPU));
-        }, null, "generate_id", MainManager.User.GenerateId);
+        }, null, "generate_id", MainManager.User.GenerateId, "enemy_public_id", netCPU ? null : enemy.id);
     }
 
     /// <summary>
