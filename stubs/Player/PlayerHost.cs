@@ -103,6 +103,7 @@ namespace Player
             string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
             Guard(() =>
             {
+                if (cmd != "show") Lift();
                 switch (cmd)
                 {
                     case "show": output.Append(Show()); return;
@@ -340,8 +341,11 @@ namespace Player
             return t?.gameObject;
         }
 
-        /// <summary>tap PATH [N]: N taps in quick succession (2: a double tap); on the screen (no handler up the tree)
-        /// the finger stays down on the last one until the next touch, as a double tap and hold.</summary>
+        /// <summary>The object that takes taps whose last press `tap PATH N` keeps down until the next command.</summary>
+        GameObject pressed;
+
+        /// <summary>tap PATH [N]: N taps in quick succession (2: a double tap); the finger stays down on the last one
+        /// (on the screen until the next touch, on an object that takes taps until the next command), as a double tap and hold.</summary>
         void Taps(string rest)
         {
             int times = 1, sp = rest.LastIndexOf(' ');
@@ -354,8 +358,23 @@ namespace Player
                 Engine.Frame();
                 Engine.Frame();
             }
-            if (times > 1 && TapHandler(target) == null) Engine.Touch(target, true);
-            else Tap(target);
+            if (times == 1) Tap(target);
+            else
+            {
+                pressed = TapHandler(target);
+                if (pressed != null) ExecuteEvents.Execute(pressed, Pointer(pressed), ExecuteEvents.pointerDownHandler);
+                Engine.Touch(target, true);
+            }
+        }
+
+        /// <summary>Lifts the finger kept down on an object that takes taps: its pointer up and click.</summary>
+        void Lift()
+        {
+            if (pressed == null) return;
+            Engine.Touch(null);
+            ExecuteEvents.Execute(pressed, Pointer(pressed), ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(pressed, Pointer(pressed), ExecuteEvents.pointerClickHandler);
+            pressed = null;
         }
 
         /// <summary>A tap on the object or its nearest parent that takes taps: its pointer down/up/click handlers and its Button's

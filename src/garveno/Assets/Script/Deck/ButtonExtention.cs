@@ -53,6 +53,18 @@ public class ButtonExtention : Button
         isPressing = true;
         isLongPressed = false;
         pressingSeconds = 0.0f;
+
+        // 2回目の押下でダブルタップ(開いたものを押している間だけ見せられるように)
+        float now = Time.unscaledTime;
+        if (lastTapTime >= 0 && now - lastTapTime <= DoubleTapIntervalSeconds)
+        {
+            lastTapTime = -1.0f;
+            onDoubleTap.Invoke();
+        }
+        else
+        {
+            lastTapTime = now;
+        }
     }
 
     public override void OnPointerUp(PointerEventData eventData)
@@ -64,24 +76,13 @@ public class ButtonExtention : Button
 
     public override void OnPointerClick(PointerEventData eventData)
     {
-        // 長押しの後はクリックにもダブルタップにもしない
+        // 長押しの後はクリックにしない
         if (isLongPressed)
         {
             return;
         }
 
         base.OnPointerClick(eventData);
-
-        float now = Time.unscaledTime;
-        if (lastTapTime >= 0 && now - lastTapTime <= DoubleTapIntervalSeconds)
-        {
-            lastTapTime = -1.0f;
-            onDoubleTap.Invoke();
-        }
-        else
-        {
-            lastTapTime = now;
-        }
     }
 
     /// <summary>
