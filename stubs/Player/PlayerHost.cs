@@ -119,7 +119,8 @@ namespace Player
                         var a = rest.StartsWith("\"") || rest.Contains(' ') ? SplitFirst(rest) : new[] { rest, "" };
                         float held = 1f;
                         if (a[1].Length > 0 && !float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out held)) throw new PlayerError("hold PATH [SECONDS]");
-                        Tap(Find(a[0]), held);
+                        var go = Find(a[0]);
+                        if (!Blocked(go)) Tap(go, held);
                         Settle();
                         break;
                     }
@@ -352,6 +353,7 @@ namespace Player
             if (sp > 0 && int.TryParse(rest.Substring(sp + 1), out int n) && n > 1 && n < 10) (times, rest) = (n, rest.Substring(0, sp));
             var target = Find(Unquote(rest));
             Engine.Touch(null);  // a finger left down lifts first
+            if (Blocked(target)) return;
             for (int i = 1; i < times; i++)
             {
                 Tap(target);
@@ -403,6 +405,21 @@ namespace Player
                 button.onClick.Invoke();
         }
 
+        /// <summary>True, and says so, when a cover takes the touch on go (as Unity's top-most raycast target): an active Graphic, a raycast
+        /// target stretched over its parent (anchors 0,0 to 1,1), drawn after go (a later sibling of go or of one of its ancestors).</summary>
+        bool Blocked(GameObject go)
+        {
+            for (var t = go.transform; t.parent != null; t = t.parent)
+                for (int i = t.GetSiblingIndex() + 1; i < t.parent.childCount; i++)
+                    if (t.parent.GetChild(i).GetComponent<Graphic>() is Graphic g && g.isActiveAndEnabled && g.raycastTarget
+                        && g.transform is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one)
+                    {
+                        output.Append("(blocked by ").Append(g.name).Append(")\n");
+                        return true;
+                    }
+            return false;
+        }
+
         static void Type(GameObject target, string text)
         {
             var field = target.GetComponent<InputField>();
@@ -412,8 +429,9 @@ namespace Player
         }
 
         /// <summary>A drag from source onto target through their drag/drop handlers; with none, a screen drag from one to the other.</summary>
-        static void Drag(GameObject source, GameObject target)
+        void Drag(GameObject source, GameObject target)
         {
+            if (Blocked(source)) return;
             var dragger = Handler<IBeginDragHandler>(source) ?? Handler<IDragHandler>(source) ?? Handler<IEndDragHandler>(source);
             var dropper = Handler<IDropHandler>(target);
             if (dragger == null && dropper == null)

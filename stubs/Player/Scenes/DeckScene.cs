@@ -172,6 +172,8 @@ namespace Player.Scenes
             Set(upgrade, "soulText", Obj<Text>("Soul", u));
             Set(upgrade, "unitInfoBefore", Obj<UnitInfoDialog>("Before", u));
             Set(upgrade, "unitInfoAfter", Obj<UnitInfoDialog>("After", u));
+            Button("Upgrade", u, upgrade.Upgrade);
+            Set(upgrade, "upgradeButtonCover", Cover(Button("UpgradeCover", u, upgrade.OpenError).gameObject.AddComponent<Image>()).gameObject);
             var materials = Obj("Materials", u);
             Set(upgrade, "materialParent", materials);
             var contents = new UpgradeContent[2];
@@ -189,8 +191,6 @@ namespace Player.Scenes
                 Set(c, "cover", Obj("Cover", c.gameObject));
             }
             Set(upgrade, "upgradeContent", contents);
-            Button("Upgrade", u, upgrade.Upgrade);
-            Set(upgrade, "upgradeButtonCover", Button("UpgradeCover", u, upgrade.OpenError).gameObject);
             Set(upgrade, "notCurrencyEvent", Event(Closed("NotEnoughDialog", u).Open));
             Button("Close", u, dialog.Close);
 
@@ -242,9 +242,9 @@ namespace Player.Scenes
                 var p = page.gameObject;
                 EvoDialog(s, page, check, message);
                 Set(page, kind + "EvoDialog", Obj<UnitInfoDialog>("After", p));
-                Set(page, kind + "ItemCountInfo", Enumerable.Range(1, 3).Select(i => Count("Material" + i, p, s)).ToArray());
                 Button("Evolve", p, () => page.OpenCheck(normal));
-                Set(page, kind + "ButtonCover", Button("EvolveCover", p, page.OpenError).gameObject);
+                Set(page, kind + "ButtonCover", Cover(Button("EvolveCover", p, page.OpenError).gameObject.AddComponent<Image>()).gameObject);
+                Set(page, kind + "ItemCountInfo", Enumerable.Range(1, 3).Select(i => Count("Material" + i, p, s)).ToArray());
                 Set(page, kind + "InDeckWaring", Obj("InDeckWarning", p));
                 Button("Status", p, () => evolution.OpenEvoToStatsuDialog(normal ? 0 : 1));
                 Set(page, other + "EvoDialog", None());

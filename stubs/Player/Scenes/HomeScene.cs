@@ -68,10 +68,10 @@ namespace Player.Scenes
             Set(m, "privacyText", Obj<Text>("Privacy", start.gameObject));
             Button("Next", start.gameObject, () => { start.Close(); end.Open(); });
             Set(m, "endDialog", end);
+            Button("Finish", end.gameObject, m.Finish);
+            Set(m, "cover", Cover(Obj<Image>("Cover", end.gameObject)));
             Set(m, "toggle", Obj<Toggle>("Agree", end.gameObject));
             Set(m, "inputField", Obj<InputField>("Name", end.gameObject));
-            Button("Finish", end.gameObject, m.Finish);
-            Set(m, "cover", Obj<Image>("Cover", end.gameObject));
             Set(m, "settingManager", Obj<SettingManager>("Setting", m.gameObject));
             return m;
         }
