@@ -103,6 +103,7 @@ namespace Player
             string rest = sp < 0 ? "" : line.Substring(sp + 1).Trim();
             Guard(() =>
             {
+                if (cmd != "show") Lift();
                 switch (cmd)
                 {
                     case "show": output.Append(Show()); return;
@@ -118,7 +119,8 @@ namespace Player
                         var a = rest.StartsWith("\"") || rest.Contains(' ') ? SplitFirst(rest) : new[] { rest, "" };
                         float held = 1f;
                         if (a[1].Length > 0 && !float.TryParse(a[1], NumberStyles.Float, CultureInfo.InvariantCulture, out held)) throw new PlayerError("hold PATH [SECONDS]");
-                        Tap(Find(a[0]), held);
+                        var go = Find(a[0]);
+                        if (!Blocked(go)) Tap(go, held);
                         Settle();
                         break;
                     }
@@ -340,22 +342,41 @@ namespace Player
             return t?.gameObject;
         }
 
-        /// <summary>tap PATH [N]: N taps in quick succession (2: a double tap); on the screen (no handler up the tree)
-        /// the finger stays down on the last one until the next touch, as a double tap and hold.</summary>
+        /// <summary>The object that takes taps whose last press `tap PATH N` keeps down until the next command.</summary>
+        GameObject pressed;
+
+        /// <summary>tap PATH [N]: N taps in quick succession (2: a double tap); the finger stays down on the last one
+        /// (on the screen until the next touch, on an object that takes taps until the next command), as a double tap and hold.</summary>
         void Taps(string rest)
         {
             int times = 1, sp = rest.LastIndexOf(' ');
             if (sp > 0 && int.TryParse(rest.Substring(sp + 1), out int n) && n > 1 && n < 10) (times, rest) = (n, rest.Substring(0, sp));
             var target = Find(Unquote(rest));
             Engine.Touch(null);  // a finger left down lifts first
+            if (Blocked(target)) return;
             for (int i = 1; i < times; i++)
             {
                 Tap(target);
                 Engine.Frame();
                 Engine.Frame();
             }
-            if (times > 1 && TapHandler(target) == null) Engine.Touch(target, true);
-            else Tap(target);
+            if (times == 1) Tap(target);
+            else
+            {
+                pressed = TapHandler(target);
+                if (pressed != null) ExecuteEvents.Execute(pressed, Pointer(pressed), ExecuteEvents.pointerDownHandler);
+                Engine.Touch(target, true);
+            }
+        }
+
+        /// <summary>Lifts the finger kept down on an object that takes taps: its pointer up and click.</summary>
+        void Lift()
+        {
+            if (pressed == null) return;
+            Engine.Touch(null);
+            ExecuteEvents.Execute(pressed, Pointer(pressed), ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.Execute(pressed, Pointer(pressed), ExecuteEvents.pointerClickHandler);
+            pressed = null;
         }
 
         /// <summary>A tap on the object or its nearest parent that takes taps: its pointer down/up/click handlers and its Button's
@@ -384,6 +405,21 @@ namespace Player
                 button.onClick.Invoke();
         }
 
+        /// <summary>True, and says so, when a cover takes the touch on go (as Unity's top-most raycast target): an active Graphic, a raycast
+        /// target stretched over its parent (anchors 0,0 to 1,1), drawn after go (a later sibling of go or of one of its ancestors).</summary>
+        bool Blocked(GameObject go)
+        {
+            for (var t = go.transform; t.parent != null; t = t.parent)
+                for (int i = t.GetSiblingIndex() + 1; i < t.parent.childCount; i++)
+                    if (t.parent.GetChild(i).GetComponent<Graphic>() is Graphic g && g.isActiveAndEnabled && g.raycastTarget
+                        && g.transform is RectTransform r && r.anchorMin == Vector2.zero && r.anchorMax == Vector2.one)
+                    {
+                        output.Append("(blocked by ").Append(g.name).Append(")\n");
+                        return true;
+                    }
+            return false;
+        }
+
         static void Type(GameObject target, string text)
         {
             var field = target.GetComponent<InputField>();
@@ -393,8 +429,9 @@ namespace Player
         }
 
         /// <summary>A drag from source onto target through their drag/drop handlers; with none, a screen drag from one to the other.</summary>
-        static void Drag(GameObject source, GameObject target)
+        void Drag(GameObject source, GameObject target)
         {
+            if (Blocked(source)) return;
             var dragger = Handler<IBeginDragHandler>(source) ?? Handler<IDragHandler>(source) ?? Handler<IEndDragHandler>(source);
             var dropper = Handler<IDropHandler>(target);
             if (dragger == null && dropper == null)
