@@ -21,8 +21,11 @@ public class GeneralController : MonoBehaviour
 	/// <summary>ステージ版で評価ダイアログの前に問いを一つ挟むか</summary>
 	public static bool RateDialogOneCushionStage = false;
 
-	/// <summary>評価ダイアログの企画情報の id(int1..4:回数・ステージ回数・問いを挟むか・ステージで挟むか、string1..4:タイトル日・英、本文日・英)</summary>
+	/// <summary>評価ダイアログの企画情報の id(int1..4:回数・ステージ回数・問いを挟むか・ステージで挟むか、string1..4:タイトル日・英、本文日・英)、ボタンの文言は次の id</summary>
 	private const int RateId = 1;
+
+	/// <summary>評価ダイアログのボタンの企画情報の id(string1..5・common:評価する日・英、あとで日・英、評価しない日・英)</summary>
+	private const int RateButtonId = 2;
 
 	private void Start()
 	{
@@ -53,6 +56,16 @@ public class GeneralController : MonoBehaviour
 				RateDialog.titleStringUS = dto.string2;
 				RateDialog.messageStringJP = dto.string3;
 				RateDialog.messageStringUS = dto.string4;
+			}
+
+			if (dto.id == RateButtonId)
+			{
+				RateDialog.rateButtonStringJP = dto.string1;
+				RateDialog.rateButtonStringUS = dto.string2;
+				RateDialog.laterButtonStringJP = dto.string3;
+				RateDialog.laterButtonStringUS = dto.string4;
+				RateDialog.refuseButtonStringJP = dto.string5;
+				RateDialog.refuseButtonStringUS = dto.common;
 			}
 		}
 

@@ -31,8 +31,9 @@ namespace Player
         PlayerHost() { }
 
         /// <summary>A fresh engine with the scene list, the game's server address and data folder, booted from build index 0
-        /// and run until idle. Waits while another host is running in this process.</summary>
-        public static PlayerHost Start(string server = "http://127.0.0.1:5080/", string dataDir = "playerdata")
+        /// and run until idle. Waits while another host is running in this process. referrer: the install referrer type the phone's
+        /// com.obveza.referrer.ReferrerReceiver answers until removeReferrerType (none when null).</summary>
+        public static PlayerHost Start(string server = "http://127.0.0.1:5080/", string dataDir = "playerdata", string referrer = null)
         {
             if (!Gate.Wait(TimeSpan.FromMinutes(5)))
                 throw new TimeoutException("another PlayerHost is still running (dispose it)");
@@ -46,6 +47,7 @@ namespace Player
                 Engine.DataFolder = System.IO.Path.GetFullPath(dataDir);
                 System.IO.Directory.CreateDirectory(Engine.DataFolder);
                 Engine.HostMap["203.0.113.10"] = uri.Host + ":" + uri.Port;
+                if (referrer != null) Engine.JavaClasses["com.obveza.referrer.ReferrerReceiver"] = (method, args) => method == "removeReferrerType" ? referrer = null : referrer;
                 Engine.UrlOpened += host.OnUrlOpened;
                 JALNEDOR.Url.Server = server;
                 Engine.SetScenes(Scenes.SceneList.All);

@@ -12,12 +12,6 @@ namespace Game.Tests
     {
         const string Image1 = "http://203.0.113.10/Test/Android/image1";
 
-        /// <summary>A sprite controller as a project would write one (src has none).</summary>
-        public class PieceSprite : AssetBundleSpriteControllerBase
-        {
-            public override string Url => "http://203.0.113.10/Test/Android/";
-        }
-
         sealed class Listener : IAssetBundleLoadEvent
         {
             public string Error;
@@ -96,15 +90,8 @@ namespace Game.Tests
         public void ASpriteControllerLoadsItsSpriteIntoItsRendererWhenEnabled()
         {
             using var run = GameRun.Start();
-            var go = new GameObject("Piece");
-            go.SetActive(false);
-            var controller = go.AddComponent<PieceSprite>();
-            SceneKit.Set(controller, "_target", go.AddComponent<SpriteRenderer>());
-            SceneKit.Set(controller, "_assetBundleName", "image1");
-            SceneKit.Set(controller, "_fileName", "Monster2");
-            go.SetActive(true);
-            Assert.Contains("Piece [Monster2]", Settled(run));
-            Assert.True(controller.IsComplete);
+            Assert.Contains("\nPiece [Monster4]", run.Run("scene AssetBundleSample", "show"));
+            Assert.True(run.Player.Find("Piece").GetComponent<PieceSprite>().IsComplete);
         }
 
         [Fact]

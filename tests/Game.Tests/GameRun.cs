@@ -24,11 +24,11 @@ namespace Game.Tests
         GameRun(int port) { Url = "http://127.0.0.1:" + port + "/"; }
 
         /// <summary>Server up, Player booted (a new user registered), the Title scene showing.</summary>
-        public static GameRun Start(bool server = true)
+        public static GameRun Start(bool server = true, string referrer = null)
         {
             var run = new GameRun(FreePort());
             if (server) run.StartServer();
-            run.Player = PlayerHost.Start(run.Url, run.Data);
+            run.Player = PlayerHost.Start(run.Url, run.Data, referrer);
             return run;
         }
 

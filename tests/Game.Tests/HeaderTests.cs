@@ -208,7 +208,7 @@ namespace Game.Tests
             run.Run("scene Home");
             Assert.DoesNotContain("dialog1", run.Player.Show());
             run.Run("scene Home", "tap Canvas/Rate/dialog1/Yes");
-            Assert.Equal("このアプリを気に入っていただけましたか？", At(run, "Rate/rateDialog", "titleText")[0]);
+            Assert.Equal(new[] { "このアプリを気に入っていただけましたか？", "評価しない" }, At(run, "Rate/rateDialog", "titleText", "refuseButtonText"));
             run.Run("tap Canvas/Rate/rateDialog/Later", "scene Home", "scene Home");
             Assert.DoesNotContain("dialog1", run.Player.Show());
             run.Run("scene Home", "tap Canvas/Rate/dialog1/Yes");

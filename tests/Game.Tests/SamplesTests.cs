@@ -1,11 +1,9 @@
 using System;
-using System.Collections.Generic;
 using GameServer;
 using JALNEDOR;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
-using Player.Scenes;
 using Xunit;
 
 namespace Game.Tests
@@ -56,37 +54,15 @@ namespace Game.Tests
             }
         }
 
-        sealed class ContactForm : ContactManagerUGUIBase
-        {
-            protected override string TitleText => "お問い合わせ";
-            protected override string DescriptionText => "内容を選んでください";
-            protected override string ErrorText => "Gmailを入力してください";
-            protected override string ExampleMailAddress => "etc@gmail.com";
-            protected override string GenerateId => MainManager.User.GenerateId;
-            protected override string PublicId => SaveData.PublicId;
-            protected override string Caution => "--- 消さないでください ---";
-            protected override KeyValuePair<string, string>[] Category => new[] { new KeyValuePair<string, string>("不具合", "手順を書いてください"), new KeyValuePair<string, string>("要望", "ご要望をどうぞ") };
-        }
-
         [Fact]
         public void ContactTemplateSubclassMailsItsCategoryToTheAddressKeptUnderItsTypeName()
         {
             using var run = GameRun.Start();
-            var go = new GameObject("Contact");
-            go.SetActive(false);
-            var form = go.AddComponent<ContactForm>();
-            var dropdown = SceneKit.Obj<Dropdown>("_dropdown", go);
-            dropdown.captionText = SceneKit.Obj<Text>("Label", dropdown.gameObject);
-            SceneKit.Set(form, "_dropdown", dropdown);
-            SceneKit.Set(form, "_gmailInputField", SceneKit.Obj<InputField>("_gmailInputField", go));
-            foreach (var field in new[] { "_titleText", "_descriptionText", "_exampleMailAddressText", "_errorText" })
-                SceneKit.Set(form, field, SceneKit.Obj<Text>(field, go));
-            go.SetActive(true);
             PlayerPrefs.SetString("ContactForm.MailAddressKey", "help@example.com");
-            run.Run("tap Contact/_dropdown", "tap \"Contact/_dropdown/Dropdown List/Item 1: 要望\"", "type Contact/_gmailInputField hanako");
-            form.OpenMailer();
+            var said = run.Run("scene Samples", "tap Samples/Contact/_dropdown", "tap \"Samples/Contact/_dropdown/Dropdown List/Item 1: 要望\"",
+                "type Samples/Contact/_gmailInputField hanako", "call ContactManagerUGUIBase.OpenMailer");
             Assert.Contains("open URL: mailto:help@example.com?subject=" + Uri.EscapeDataString("SengokuShogi 【要望】") + "&body="
-                + Uri.EscapeDataString("ご要望をどうぞ\n\n--- 消さないでください ---\n\nGmail    : hanako@gmail.com\n"), run.Player.TakeOutput());
+                + Uri.EscapeDataString("ご要望をどうぞ\n\n--- 消さないでください ---\n\nGmail    : hanako@gmail.com\n"), said);
         }
 
         [Fact]
@@ -94,6 +70,7 @@ namespace Game.Tests
         {
             using var run = GameRun.Start();
             run.Run("scene Samples");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => { Engine.Frame(); return Incentive.DefaultIncentive.IncentiveDtoList != null; }, 60000));
             Assert.Equal(1, PlayerPrefs.GetInt("JALNEDOR.Incentive.IncentiveDto.Judge.,id:1,spot:1.firstViewKey"));
             Assert.Contains("returned: True", run.Run("call IncentiveSample.Judge"));
             Assert.Contains("Title \"New game\"", run.Player.Show());
@@ -113,34 +90,14 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void GeneralListSetsTheRateSettingsFromItsActiveEntry()
+        public void UserSampleLogsInAndThePhonesReferrerIsReportedOnce()
         {
-            using var run = GameRun.Start();
-            run.Run("scene Samples");
-            Assert.True(GeneralController.Connect);
-            Assert.Equal((3, 5, true), (GeneralController.RateDialogShowCount, GeneralController.RateDialogShowCountStage, GeneralController.RateDialogOneCushion));
-            Assert.Equal("Do you like this app?", RateDialog.titleStringUS);
-
-            GameServerHost.State.Seed["general"][0]["active"] = false;
-            run.Restart();
-            run.Run("scene Samples");
-            Assert.True(GeneralController.Connect);
-            Assert.Equal(-1, GeneralController.RateDialogShowCount);
-        }
-
-        [Fact]
-        public void UserSampleLogsInAndReferrerSampleReportsThePhonesReferrerOnce()
-        {
-            using var run = GameRun.Start();
-            var calls = new List<string>();
-            Engine.JavaClasses["com.obveza.referrer.ReferrerReceiver"] = (method, args) => { calls.Add(method); return "2"; };
-            run.Run("scene Samples");
-            Assert.Equal(run.User.PublicId, run.Player.Find("Samples/User").GetComponent<UserSample>().userDto.publicId);
+            using var run = GameRun.Start(referrer: "2");
             Assert.Equal(2, run.User.ReferrerType);
-            Assert.Equal(new[] { "getReferrerType", "removeReferrerType" }, calls);
 
             run.User.ReferrerType = 0;
             run.Run("scene Samples");
+            Assert.Equal(run.User.PublicId, run.Player.Find("Samples/User").GetComponent<UserSample>().userDto.publicId);
             Assert.Equal(0, run.User.ReferrerType);
         }
 

@@ -1,5 +1,5 @@
 // Stands in for the "Samples" scene (build index 13): the incentive, general, referrer and user samples, the feedback mail form,
-// the version text, a camera fitted by AdjustAspect and an animation event relay.
+// a contact form (ContactManagerUGUIBase), the version text, a camera fitted by AdjustAspect and an animation event relay.
 using System.Collections.Generic;
 using JALNEDOR;
 using UnityEngine;
@@ -49,6 +49,11 @@ namespace Player.Scenes
             Set(feedback, "textInputField", Obj<InputField>("Text", feedback.gameObject));
             Button("Send", feedback.gameObject, feedback.OpenMailer);
 
+            var contact = Obj<ContactForm>("Contact", root);
+            var category = Obj<Dropdown>("_dropdown", contact.gameObject);
+            category.captionText = Obj<Text>("Label", category.gameObject);
+            Set(contact, "_dropdown", category);
+
             var effect = Obj<AnimationEventCaller>("Effect", root);
             var flash = Obj<Image>("Flash", effect.gameObject);
             var ended = new UnityEvent();
@@ -71,5 +76,18 @@ namespace Player.Scenes
             title.text = incentiveController.IncentiveDto.title;
             message.text = incentiveController.IncentiveDto.message;
         }
+    }
+
+    /// <summary>The scene's contact form: a game's own subclass of the ContactManagerUGUIBase template (src holds none).</summary>
+    public sealed class ContactForm : ContactManagerUGUIBase
+    {
+        protected override string TitleText => "お問い合わせ";
+        protected override string DescriptionText => "内容を選んでください";
+        protected override string ErrorText => "Gmailを入力してください";
+        protected override string ExampleMailAddress => "etc@gmail.com";
+        protected override string GenerateId => MainManager.User.GenerateId;
+        protected override string PublicId => SaveData.PublicId;
+        protected override string Caution => "--- 消さないでください ---";
+        protected override KeyValuePair<string, string>[] Category => new[] { new KeyValuePair<string, string>("不具合", "手順を書いてください"), new KeyValuePair<string, string>("要望", "ご要望をどうぞ") };
     }
 }

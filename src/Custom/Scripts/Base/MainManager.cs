@@ -151,6 +151,7 @@ public class MainManager : MonoBehaviour, IPurchaseListener
 			return;
 
 		SaveData.PublicId = json.user.publicId;
+		SaveData.Name = json.user.name;
 
 		// 課金周りの初期化
 		InitPurchase(null);
