@@ -119,12 +119,15 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ADoubleTapHeldOnABoardUnitShowsItsDetailAndTheSpeedButtonDoublesTheGameSpeed()
+        public void ADoubleTapHeldOnABoardUnitOrAHandCardShowsItsDetailAndTheSpeedButtonDoublesTheGameSpeed()
         {
             using var run = AtStages("Item");
-            run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play", "drag Canvas/PlayerHand/Hand0 Board/Models/Mass_X3_Y0");
-            run.Run("tap Board/Models/Player_FU_X3_Y0 2");
-            var screen = run.Player.Show();
+            run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
+            var screen = run.Run("tap Canvas/PlayerHand/Hand1 2", "show");
+            var card = Regex.Match(screen, @"Hand1 \(button\)\n      Chara \[(\w+)\]").Groups[1].Value;
+            Assert.Contains("MiniStatusWindow\n    Face [" + card + "]", screen);  // that card's unit, while the second press is held
+            run.Run("drag Canvas/PlayerHand/Hand0 Board/Models/Mass_X3_Y0", "tap Board/Models/Player_FU_X3_Y0 2");
+            screen = run.Player.Show();
             Assert.Contains("MiniStatusWindow\n    Face [chara_deckicon_1]", screen);
             Assert.Contains("Hp \"695\"\n    Atk \"250\"\n    SkillName \"スキル119\"", screen);
             run.Run("tap Canvas/Header/Speed");

@@ -69,6 +69,7 @@ namespace Game.Tests
         {
             Player?.Dispose();
             Server?.StopAsync().Wait();
+            Server?.DisposeAsync().AsTask().Wait();
             try { Directory.Delete(Data, true); } catch (IOException) { }
         }
     }

@@ -34,8 +34,9 @@ namespace Game.Tests
             Assert.Equal(3, run.User.Data.tutorial_progress);
             Assert.Contains("Terms \"Terms of service", screen);
             Assert.DoesNotContain("Character [", screen);
-            run.Run("tap Canvas/HomeTutorial/StartDialog/Next", "type Canvas/HomeTutorial/EndDialog/Name Taro", "tap Canvas/HomeTutorial/EndDialog/Agree",
-                "tap Canvas/HomeTutorial/EndDialog/Finish");
+            run.Run("tap Canvas/HomeTutorial/StartDialog/Next", "type Canvas/HomeTutorial/EndDialog/Name Taro", "tap Canvas/HomeTutorial/EndDialog/Finish");
+            Assert.Equal(3, run.User.Data.tutorial_progress);  // the cover takes the tap until the terms are agreed
+            run.Run("tap Canvas/HomeTutorial/EndDialog/Agree", "tap Canvas/HomeTutorial/EndDialog/Finish");
             Assert.Equal((4, "Taro"), (run.User.Data.tutorial_progress, run.User.Data.name));
             Assert.Contains("Character [chara_1]", run.Player.Show());
 
