@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using GameServer;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -21,6 +22,21 @@ namespace Game.Tests
         static string FirstCard(string screen) => Regex.Match(screen, @"^  PlayerHand\n    (Hand\d+)", RegexOptions.Multiline).Groups[1].Value;
 
         static bool MyTurn(string screen) => screen.Contains("timebar_myturn") && PlaceableSquares(screen).Length > 0;
+
+        /// <summary>Plays the battle to its result screen (the first card on the middle placeable square, the first move by drag); returns that screen.</summary>
+        static string PlayToResult(GameRun run)
+        {
+            string screen = run.Player.Show();
+            for (int moves = 0; moves < 60 && !screen.Contains("\n  Result\n"); screen = run.Player.Show())
+            {
+                if (!MyTurn(screen)) { run.Run("wait 3"); continue; }
+                var squares = PlaceableSquares(screen);
+                string card = "Canvas/PlayerHand/" + FirstCard(screen), square = "Board/Models/" + squares[squares.Length / 2];
+                if (moves++ == 0) run.Run("drag " + card + " " + square);
+                else run.Run("tap " + card, "tap " + square);
+            }
+            return screen;
+        }
 
         /// <summary>A replay (the battle log's Watch) of units "index_unitId_hp_atk" and moves "index_x_y", the player moving first.</summary>
         static GameRun Replay(string player, string enemy, string moves, int seconds)
@@ -63,15 +79,7 @@ namespace Game.Tests
             int coin = run.User.Data.coin;
             UnityEngine.Random.InitState(1);  // the deck shuffles, the first move and the AI's choices
             run.Run("tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
-            string screen = run.Player.Show();
-            for (int moves = 0; moves < 60 && !screen.Contains("\n  Result\n"); screen = run.Player.Show())
-            {
-                if (!MyTurn(screen)) { run.Run("wait 3"); continue; }
-                var squares = PlaceableSquares(screen);
-                string card = "Canvas/PlayerHand/" + FirstCard(screen), square = "Board/Models/" + squares[squares.Length / 2];
-                if (moves++ == 0) run.Run("drag " + card + " " + square);
-                else run.Run("tap " + card, "tap " + square);
-            }
+            string screen = PlayToResult(run);
             int my = int.Parse(Regex.Match(screen, "  Result\n(?:    .*\n)*?    PlayerMass \"(\\d+)\"").Groups[1].Value);
             int enemy = int.Parse(Regex.Match(screen, "  Result\n(?:    .*\n)*?    EnemyMass \"(\\d+)\"").Groups[1].Value);
             Assert.True(my > enemy, screen);
@@ -103,19 +111,39 @@ namespace Game.Tests
             Assert.Contains("Turn \"9/10\"", screen);
             Assert.Contains("Player_KI_X2_Y5", screen);
 
-            run.Run("tap Canvas/TutorialDialog/Hint1/OK", "tap Canvas/PlayerHand/Hand3", "tap Board/Models/Mass_X3_Y4");
-            Assert.DoesNotContain("Player_KI_X3_Y4", run.Player.Show());  // the tutorial takes the scripted card only by a drag
-            run.Run("drag Canvas/PlayerHand/Hand3 Board/Models/Mass_X3_Y4");
+            run.Run("tap Canvas/TutorialDialog/Hint1/OK", "tap Canvas/TutorialDialog/Marker1", "tap Canvas/PlayerHand/Hand3", "tap Board/Models/Mass_X3_Y4");
+            Assert.DoesNotContain("Player_KI_X3_Y4", run.Player.Show());  // the mark with no card picked, and a tap on the square, place nothing
+            run.Run("tap Canvas/TutorialDialog/Marker1");
             screen = run.Player.Show();
             Assert.Contains("Player_KI_X3_Y4", screen);
             Assert.Contains("Enemy_KA_X3_Y3", screen);  // the enemy's scripted answer
             run.Run("tap Canvas/TutorialDialog/Hint2/OK", "drag Canvas/PlayerHand/Hand4 Board/Models/Mass_X4_Y4", "wait 10");
-            Assert.Contains("PlayerResult [result_win]", run.Player.Show());
+            screen = run.Player.Show();
+            Assert.Contains("PlayerResult [result_win]", screen);
+            Assert.Contains("result (plays result", screen);
             Assert.Empty(run.User.PlayLog);
 
             run.Run("tap Canvas/Result/Next", "tap Canvas/Treasure/TutorialReward/OK");
             Assert.Equal(3, run.User.Data.tutorial_progress);  // 2, and Home's own tutorial takes it on to 3
             Assert.Contains("HomeTutorial", run.Player.Show());
+        }
+
+        [Fact]
+        public void AfterGeneralsStageCountTheTreasureScreenAsksForARatingWhoseAnswerSetsOnlyTheStageFlag()
+        {
+            using var run = GameRun.Home(r => GameServerHost.State.Seed["general"][0]["int2"] = 2);
+            UnityEngine.Random.InitState(1);
+            for (int stage = 1; stage <= 2; stage++)
+            {
+                run.Run("tap Canvas/Footer/Event", "tap Canvas/Event/Normal", "tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
+                Assert.Contains("result (plays result", PlayToResult(run));
+                run.Run("tap Canvas/Result/Next");
+                Assert.Equal(stage == 2, run.Player.Show().Contains("dialog1"));
+                if (stage == 1) run.Run("tap Canvas/Treasure/TreasureRoot/Home");
+            }
+            run.Run("tap Canvas/Treasure/TreasureRoot/Rate/dialog1/Yes");
+            Assert.Contains("open URL: market://", run.Run("tap Canvas/Treasure/TreasureRoot/Rate/rateDialog/Rate"));
+            Assert.Equal((1, 0, 2), (SecondRateDialog.SecondAppRateStageFlg, SecondRateDialog.SecondAppRateFlg, SaveData.AppRateCount));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 // Stands in for the "Game" scene (build index 8): the battle board, both hands, the HUD, the result and treasure screens, and their prefabs.
+// Animation events: the result screen's clip calls BoardManager.PlayResultSe, the start and turn banners' GameInfo.NetPlaySetReady, the league result's StartBukunAnimation (OnClip).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -192,6 +193,7 @@ namespace Player.Scenes
             Set(board, "winSprite", Art("result_win"));
             Set(board, "loseSprite", Art("result_lose"));
             Set(board, "drawSprite", Art("result_draw"));
+            OnClip(result, board.PlayResultSe, null);
             Button("Next", result, treasure.Open);
 
             var root = Obj("TreasureRoot", treasure.gameObject, false);
@@ -217,6 +219,8 @@ namespace Player.Scenes
             var reward = Obj<DialogOpenClose>("TutorialReward", treasure.gameObject, false);
             Button("OK", reward.gameObject, treasure.TutorialFinish);
             Set(treasure, "tutorialRewardDialog", reward);
+            // the stage version of the rate question over the treasure screen: its check starts as the screen shows
+            OnClip(root, HomeDialogs.Rate(root, true).StageRateCheckOn, null);
 
             var league = Obj("LeagueResult", canvas, false);
             Set(info, "leagueResult", league);
@@ -234,7 +238,7 @@ namespace Player.Scenes
             var leagueHome = Obj<FooterManager>("Home", league);
             leagueHome.gameObject.AddComponent<Button>().onClick.AddListener(leagueHome.GoHome);
 
-            // ---- the tutorial's hints: a hint closes on OK and marks the square to drop the card on ----
+            // ---- the tutorial's hints: a hint closes on OK and marks the square to drop the picked card on (a tap on the mark places it) ----
             var tutorial = Obj("TutorialDialog", canvas, false);
             Set(board, "tutorialDialog", tutorial);
             var hints = new GameObject[4];
@@ -244,6 +248,8 @@ namespace Player.Scenes
                 var marker = Obj("Marker" + (i + 1), tutorial, false);
                 Obj<Text>("Text", hint).text = i == 0 ? "この駒を光っているマスへドラッグしよう" : "もう一度、駒を光っているマスへドラッグしよう";
                 Button("OK", hint, () => { hint.SetActive(false); marker.SetActive(true); });
+                int index = i + 1;
+                marker.AddComponent<Button>().onClick.AddListener(() => { board.TutorialAction(index); if (board.nowAnimation) marker.SetActive(false); });
                 (hints[i], hints[i + 2]) = (hint, marker);
             }
             Set(board, "tutorialObjes", hints);

@@ -146,12 +146,13 @@ namespace Player.Scenes
             return c;
         }
 
-        /// <summary>GeneralController (the rate settings), the app-rating questions and the store rating dialog.</summary>
-        static void Rate(GameObject canvas)
+        /// <summary>GeneralController (the rate settings), the app-rating questions and the store rating dialog; stage: their stage version (the Game scene's treasure screen).</summary>
+        public static SecondRateDialog Rate(GameObject canvas, bool stage = false)
         {
             Obj<GeneralController>("GeneralController", canvas);
             var second = Obj<SecondRateDialog>("Rate", canvas);
             var s = second.gameObject;
+            Set(second, "stage", stage);
             var one = Obj("dialog1", s, false);
             Button("Yes", one, second.DialogPositive1);
             Button("No", one, second.Dialognegative1);
@@ -167,10 +168,12 @@ namespace Player.Scenes
             Button("Later", rate.gameObject, rate.RateNeutral);
             Button("Refuse", rate.gameObject, rate.RateNegative);
             Set(rate, "rateDialog", rate.gameObject);
+            Set(rate, "stage", stage);
             Set(second, "dialog1", one);
             Set(second, "dialog2", two);
             Set(second, "dialog3", three);
             Set(second, "rateDialog", rate.gameObject);
+            return second;
         }
     }
 }
