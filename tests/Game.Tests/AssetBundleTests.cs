@@ -11,6 +11,7 @@ namespace Game.Tests
     public class AssetBundleTests
     {
         const string Image1 = "http://203.0.113.10/Test/Android/image1";
+        const string Sound = "http://203.0.113.10/Test/Android/sound";
 
         sealed class Listener : IAssetBundleLoadEvent
         {
@@ -113,6 +114,58 @@ namespace Game.Tests
             screen = run.Run("scene AssetBundleManagerSample", "show");
             Assert.Contains("Success : 1", screen);
             Assert.Contains("Wall [Wall]", screen);
+        }
+
+        [Fact]
+        public void AStoppedBatchLoadsNothingMoreAndLoadsAgainOnItsNextStart()
+        {
+            using var run = GameRun.Start();
+            var batch = new AssetBundleManager(null, new AssetBundleLoadParameter(Image1, 1));
+            batch.Start();
+            batch.Stop(); // while the bundle is downloading
+            Engine.RunUntilIdle();
+            Assert.Equal((0, 1), (batch.SuccessCount, batch.FailureCount));
+
+            batch.Start();
+            Engine.RunUntilIdle();
+            Assert.Equal((1, 0), (batch.SuccessCount, batch.FailureCount));
+        }
+
+        [Fact]
+        public void ANewerVersionIsDownloadedForItsRequesterAndBundlesLeftOutOfADesignationAreUnloaded()
+        {
+            using var run = GameRun.Start();
+            run.Run("scene AssetBundleManagerSample"); // image1 version 1 in the cache
+            var listener = new Listener();
+            AssetBundleLoaderManager.LoadAssetBundleFromCacheOrDownload(listener, Image1, 2);
+            Engine.RunUntilIdle();
+            Assert.Equal("", listener.Error);
+            Assert.Equal(2, AssetBundleLoaderManager.GetAssetBundleLoaderFromCache(Image1).Version);
+
+            var image1 = AssetBundleLoaderManager.LoadAssetBundleFromCache(Image1);
+            AssetBundleLoaderManager.LoadAssetBundleFromCacheOrDownloadAndRemoveFromDesignation(new AssetBundleLoadParameter(Sound, 1));
+            Engine.RunUntilIdle();
+            Assert.Null(image1.LoadAsset<Sprite>("Wall"));
+        }
+
+        [Fact]
+        public void AnIdleBgmControllerGoingAwayLeavesThePlayingBgmAlone()
+        {
+            using var run = GameRun.Start();
+            run.Run("scene AssetBundleAudioSample");
+            var other = new GameObject("Bgm2");
+            other.SetActive(false);
+            var controller = other.AddComponent<AssetBundleAudioControllerSample>();
+            controller.Reset();
+            SceneKit.Set(controller, "_assetBundleName", "/sound");
+            SceneKit.Set(controller, "_fileName", "bgm_quest");
+            SceneKit.Set(controller, "_bgm", true);
+            other.SetActive(true); // plays at once: the bundle is in the cache
+            run.Run("tap Bgm"); // the scene's BGM takes over
+            other.SetActive(false);
+            var bgm = run.Player.Find("Bgm").GetComponent<AssetBundleAudioControllerBase>();
+            Assert.True(bgm.AudioSource.isPlaying);
+            Assert.Same(bgm, AssetBundleAudioControllerBase.Bgm);
         }
     }
 }

@@ -100,7 +100,7 @@ namespace JALNEDOR.AssetBundle
 
             if (_bgm)
             {
-                if (Bgm != this)
+                if (Bgm != this && (mode == Mode.Play || mode == Mode.UnPause))
                 {
                     if (Bgm != null)
                     {
@@ -115,6 +115,7 @@ namespace JALNEDOR.AssetBundle
             }
             else
             {
+                AddAssetBundleAudioControllerBaseList(this);
                 AudioSource.mute = MuteSe;
                 AudioSource.volume = VolumeSe;
             }

@@ -109,6 +109,7 @@ namespace JALNEDOR.AssetBundle
             }
 
             Dispose();
+            IsComplete = true;
 
             OnFailure(this, "Stop");
         }
@@ -222,6 +223,10 @@ namespace JALNEDOR.AssetBundle
             IsLoading = false;
             IsComplete = false;
 
+            if (_www != null)
+            {
+                _www.Dispose();
+            }
             _www = null;
 
             if (AssetBundle != null)

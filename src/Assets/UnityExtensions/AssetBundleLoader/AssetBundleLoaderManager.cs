@@ -48,6 +48,7 @@ namespace JALNEDOR.AssetBundle
                     else
                     {
                         RemoveAssetBundleLoaderFromCache(assetBundleLoadParameter.Url);
+                        assetBundleLoader = new AssetBundleLoader(assetBundleLoadParameter);
                     }
                     _assetBundleLoaderIdleList.Add(assetBundleLoader);
                     _assetBundleLoaderCacheList.Add(assetBundleLoader);
@@ -101,6 +102,7 @@ namespace JALNEDOR.AssetBundle
 
                     if (remove)
                     {
+                        assetBundleLoader.Dispose();
                         _assetBundleLoaderCacheList.RemoveAt(i);
                     }
                 }
@@ -126,7 +128,7 @@ namespace JALNEDOR.AssetBundle
             return assetBundleLoader.AssetBundle;
         }
 
-        static AssetBundleLoader GetAssetBundleLoaderFromCache(string url)
+        public static AssetBundleLoader GetAssetBundleLoaderFromCache(string url)
         {
             for (var i = _assetBundleLoaderCacheList.Count - 1; i >= 0; i--)
             {

@@ -101,10 +101,9 @@ namespace JALNEDOR.AssetBundle
             if (!IsLoading) {
                 return;
             }
-            for (int i = _assetBundleLoaderFinishList.Count - 1; i >= 0; i--) {
-                AssetBundleLoader item = _assetBundleLoaderFinishList[i];
+            for (int i = _assetBundleLoadParameterList.Count - 1; i >= 0; i--) {
+                AssetBundleLoader item = AssetBundleLoaderManager.GetAssetBundleLoaderFromCache(_assetBundleLoadParameterList[i].Url);
                 if (item == null) {
-                    _assetBundleLoaderFinishList.RemoveAt(i);
                     continue;
                 }
                 item.Stop();
