@@ -64,7 +64,12 @@ namespace Game.Tests
         {
             using var run = Open();
             var before = run.User.DeckList[0];
-            Do(run, $"tap {Deck}[11]", $"tap {DeckBack}/Remove", "tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
+            // a slot dragged onto a unit that breaks the deck keeps its own unit
+            Do(run, $"hold {List}[2]", $"drag {Deck}[5] Canvas/Deck/Selection/ChangeNode");
+            var screen = run.Player.Show();
+            Assert.Contains("Text \"" + Localization.GetText("t177"), screen);
+            Assert.Contains("[chara_deckicon_6]", screen.Substring(screen.IndexOf("Deck1\n"), screen.IndexOf("Deck2\n") - screen.IndexOf("Deck1\n")));
+            Do(run, "tap Canvas/DeckErrorDialog/Close", $"tap {Deck}[11]", $"tap {DeckBack}/Remove", "tap Canvas/Deck/Save", "tap Canvas/DeckSaveDialog/OK");
             Assert.Contains("Text \"" + Localization.GetText("t176"), run.Player.Show());
             Do(run, "tap Canvas/DeckErrorDialog/Close", $"hold {List}[3]", $"drag Canvas/Deck/Selection/ChangeNode {Deck}[11]");
             Assert.Contains("Text \"" + Localization.GetText("t177"), run.Player.Show());

@@ -50,6 +50,10 @@ public class ButtonExtention : Button
     public override void OnPointerDown(PointerEventData eventData)
     {
         base.OnPointerDown(eventData);
+        if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+        {
+            return;
+        }
         isPressing = true;
         isLongPressed = false;
         pressingSeconds = 0.0f;

@@ -862,7 +862,7 @@ public class DeckManager : MonoBehaviour
         if (startDropNode)
         {
             // 何かした結果ドラッグを抜ける時用の処理
-            startDropNode.SetInfo(this, dropNode.userUnitDto);
+            startDropNode.SetInfo(this, dragNode.userUnitDto);
             startDropNode = null;
             dragNode.gameObject.SetActive(false);
             ChengeDragMode(false);
