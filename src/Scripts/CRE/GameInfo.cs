@@ -833,7 +833,7 @@ public class GameInfo : MonoBehaviour
                 upBorderText.text = j.upBorder > 0 ? j.upBorder.ToString() : "-";
                 downBorderText.text = j.downBorder > 0 ? j.downBorder.ToString() : "-";
 
-                bool flag = j.addCoin > 0 && j.addSoul > 0;
+                bool flag = j.addCoin > 0 || j.addSoul > 0;
                 rewardObject.SetActive( flag );
                 if ( flag )
                 {

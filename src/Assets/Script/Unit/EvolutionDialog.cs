@@ -182,8 +182,8 @@ public class EvolutionDialog : MonoBehaviour {
                         continue ;
                     }
 
-                    // お気に入りが余っている
-                    if ( userUnit.favorite == 1 ) {
+                    // お気に入りが素材に含まれる
+                    if ( userUnit.favorite == 1 && targetCount > 0 ) {
                         resultInfo.contaionFavoritFlag = true ;
                     }
 

@@ -94,7 +94,8 @@ public class UnitSaleDialog : MonoBehaviour {
 
     public void SendSaleHistory( List<UserUnitDto> list, int rareSum ) {
         for ( int i = 0 ; i < list.Count ; i++ ) {
-            DataManager.InsertHstItem( DataManager.GetType.Sale, Category.Unit, list[i].unitId, DataManager.GetItemNum( Category.Unit,list[i].unitId ), DataManager.GetItemNum( Category.Unit, list[i].unitId ) - 1, Currency.None, 0 ) ;
+            int num = DataManager.GetItemNum( Category.Unit, list[i].unitId ) - list.GetRange( 0, i ).FindAll( x => x.unitId == list[i].unitId ).Count ;
+            DataManager.InsertHstItem( DataManager.GetType.Sale, Category.Unit, list[i].unitId, num, num - 1, Currency.None, 0 ) ;
         }
 
         DataManager.InsertHstItem( DataManager.GetType.Sale, Category.Item, (int)GetCurrency, DataManager.GetItemNum( Category.Item, (int)GetCurrency ), DataManager.GetItemNum( Category.Item, (int)GetCurrency ) + rareSum, Currency.None, 0 ) ;

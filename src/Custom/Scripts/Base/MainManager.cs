@@ -665,8 +665,8 @@ public class MainManager : MonoBehaviour, IPurchaseListener
 		if (LoginBonusManager.loginTime > 0)
 		{
 			int time = (int)(Time.realtimeSinceStartup - LoginBonusManager.loginTime);
-			LocalNotification.SetNotificationAndroid(1, title, message2, "", "", OneDay - time, true);
-			LocalNotification.SetNotificationAndroid(2, title, message3, "", "", Day2 * OneDay - time, true);
+			LocalNotification.SetNotificationAndroid(2, title, message2, "", "", OneDay - time, true);
+			LocalNotification.SetNotificationAndroid(3, title, message3, "", "", Day2 * OneDay - time, true);
 		}
 	}
 	#endregion

@@ -195,7 +195,7 @@ public class MissionManager : MonoBehaviour
     {
         var mission = GetMission(isDaily);
 
-        if (mission == null || mission.Count <= 1)
+        if (mission == null || GetMissionNum(mission) <= 0)
         {
             return;
         }

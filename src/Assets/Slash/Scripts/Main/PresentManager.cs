@@ -243,7 +243,7 @@ public class PresentManager : MonoBehaviour
                     {
                         unitItemList.Add(new AddUnitDto(0, pd.pId, 1, 0, 0));
 
-                        InsertHstItem(pd, 1);
+                        InsertHstItem(pd, 1, unitItemList.FindAll(x => x.unitId == pd.pId).Count - 1);
                     }
 
                     break;
@@ -261,9 +261,9 @@ public class PresentManager : MonoBehaviour
         UpdatePresentNode(pdList);
     }
 
-    void InsertHstItem(PresentDto p, int num)
+    void InsertHstItem(PresentDto p, int num, int added = 0)
     {
-        DataManager.InsertHstItem(DataManager.GetType.Present, (Category)p.pType, p.pId, DataManager.GetItemNum((Category)p.pType, p.pId), DataManager.GetItemNum((Category)p.pType, p.pId) + num);
+        DataManager.InsertHstItem(DataManager.GetType.Present, (Category)p.pType, p.pId, DataManager.GetItemNum((Category)p.pType, p.pId) + added, DataManager.GetItemNum((Category)p.pType, p.pId) + added + num);
     }
 
     public void GetAllPresent()
