@@ -143,7 +143,7 @@ namespace JALNEDOR
 
 			for(int i = 0, j = this.Category.Length; i < j; i++)
 			{
-				if(this.Category[i].Key == this._dropdown.captionText.text)
+				if(this._dropdown != null && this.Category[i].Key == this._dropdown.captionText.text)
 				{
 					category = this.Category[i].Value;
 					break;

@@ -155,6 +155,7 @@ namespace JALNEDOR.Json
 			}
 			finally
 			{
+				www.Dispose();
 				this.IsComplete = true;
 			}
 		}
@@ -165,22 +166,22 @@ namespace JALNEDOR.Json
 
 			try
 			{
-				if (this.IsJson(www) == false)
+				if (string.IsNullOrEmpty(www.error) == false)
 				{
 					error = true;
 
-					this.CurrentStatus = JsonConnectionStatus.JsonLack;
+					this.CurrentStatus = JsonConnectionStatus.WWWError;
 
 					if (failure != null)
 					{
 						failure();
 					}
 				}
-				else if (string.IsNullOrEmpty(www.error) == false)
+				else if (this.IsJson(www) == false)
 				{
 					error = true;
 
-					this.CurrentStatus = JsonConnectionStatus.WWWError;
+					this.CurrentStatus = JsonConnectionStatus.JsonLack;
 
 					if (failure != null)
 					{
@@ -321,7 +322,7 @@ namespace JALNEDOR.Json
 				if (i == null)
 				{
 					form.AddField(fieldName, string.Empty);
-					post.Add(fieldName, string.Empty);
+					post[fieldName] = post.ContainsKey(fieldName) ? post[fieldName] + "," : string.Empty;
 				}
 				else if (i is Array == true)
 				{
@@ -330,7 +331,7 @@ namespace JALNEDOR.Json
 				else
 				{
 					form.AddField(fieldName, i.ToString());
-					post.Add(fieldName, i.ToString());
+					post[fieldName] = post.ContainsKey(fieldName) ? post[fieldName] + "," + i.ToString() : i.ToString();
 				}
 			}
 		}

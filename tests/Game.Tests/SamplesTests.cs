@@ -63,6 +63,12 @@ namespace Game.Tests
                 "type Samples/Contact/_gmailInputField hanako", "call ContactManagerUGUIBase.OpenMailer");
             Assert.Contains("open URL: mailto:help@example.com?subject=" + Uri.EscapeDataString("SengokuShogi 【要望】") + "&body="
                 + Uri.EscapeDataString("ご要望をどうぞ\n\n--- 消さないでください ---\n\nGmail    : hanako@gmail.com\n"), said);
+
+            // a form with no dropdown in its inspector mails with no category
+            typeof(ContactManagerUGUIBase).GetField("_dropdown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(run.Player.Find("Samples/Contact").GetComponent<ContactManagerUGUIBase>(), null);
+            Assert.Contains("open URL: mailto:help@example.com?subject=SengokuShogi&body=" + Uri.EscapeDataString("\n\n--- 消さないでください ---\n\nGmail    : hanako@gmail.com\n"),
+                run.Run("call ContactManagerUGUIBase.OpenMailer"));
         }
 
         [Fact]

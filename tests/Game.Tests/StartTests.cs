@@ -14,6 +14,7 @@ namespace Game.Tests
             var user = Assert.Single(GameServerHost.State.Users);
             Assert.Equal(user.GenerateId, MainManager.User.GenerateId);
             Assert.Equal(user.PublicId, SaveData.PublicId);
+            Assert.Equal(user.GenerateId, System.IO.File.ReadAllText(System.IO.Path.Combine(run.Data, "GenerateId.txt")));
 
             run.Restart();
             Assert.Contains("Title", run.Player.Show());

@@ -123,7 +123,7 @@ namespace JALNEDOR
                 {
                     value.Set(1f, screen.x / target.x * target.y / screen.y);
                 }
-                else if (target.x < target.y)
+                else
                 {
                     value.Set(screen.y / target.y * target.x / screen.x, 1f);
                 }

@@ -30,12 +30,19 @@ namespace JALNEDOR
             {
                 if (string.IsNullOrEmpty(_basePath))
                 {
-                    using (AndroidJavaClass android = new AndroidJavaClass("android.os.Environment"))
+                    try
                     {
-                        using (AndroidJavaObject path = android.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
+                        using (AndroidJavaClass android = new AndroidJavaClass("android.os.Environment"))
                         {
-                            _basePath = path.Call<string>("getPath");
+                            using (AndroidJavaObject path = android.CallStatic<AndroidJavaObject>("getExternalStorageDirectory"))
+                            {
+                                _basePath = path.Call<string>("getPath");
+                            }
                         }
+                    }
+                    catch (System.Exception exception)
+                    {
+                        ErrorLog("外部ストレージ取得失敗", "android.os.Environment", exception);
                     }
                     if (string.IsNullOrEmpty(_basePath))
                     {
@@ -123,9 +130,9 @@ namespace JALNEDOR
                     {
                         fileStream = File.Open(path, FileMode.Append);
                     }
-                    catch
+                    catch (System.Exception exception)
                     {
-                        Debug.Log("ファイルオープン");
+                        ErrorLog("ファイルオープン失敗", path, exception);
                     }
                 }
             }

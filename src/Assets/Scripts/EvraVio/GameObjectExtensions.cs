@@ -13,8 +13,7 @@ namespace JALNEDOR
         public static GameObject CreateFromResources(string path)
         {
             Object instantiatePrefab = Resources.Load(path);
-            instantiatePrefab = Object.Instantiate(instantiatePrefab);
-            GameObject gameObject = instantiatePrefab as GameObject;
+            GameObject gameObject = Object.Instantiate(instantiatePrefab) as GameObject;
             gameObject.name = instantiatePrefab.name;
             return gameObject;
         }
@@ -48,6 +47,7 @@ namespace JALNEDOR
                 if (gameObject != null && gameObject.GetComponent<Renderer>() != null && gameObject.GetComponent<Renderer>().material != null)
                 {
                     gameObject.GetComponent<Renderer>().material.mainTexture = null;
+                    Object.Destroy(gameObject.GetComponent<Renderer>().material);
                     gameObject.GetComponent<Renderer>().material = null;
                 }
                 Object.Destroy(gameObject, time);
