@@ -575,9 +575,9 @@ public class MassEffect : MonoBehaviour
         // 陣攻防効果
         if (gradationNum == 2) return 0.05f;
         if (gradationNum == 3) return 0.07f;
-        if (gradationNum == 4) return 0.01f;
-        if (gradationNum == 5) return 0.015f;
-        if (gradationNum >= 6) return 0.02f;
+        if (gradationNum == 4) return 0.1f;
+        if (gradationNum == 5) return 0.15f;
+        if (gradationNum >= 6) return 0.2f;
         return 0f;
     }
     /// <summary>

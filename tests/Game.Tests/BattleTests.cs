@@ -100,6 +100,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void EachStageStartShufflesTheDeckBehindItsFirstUnitEvenly()
+        {
+            using var run = AtStages("Item");
+            run.User.Data.ticket = 100;
+            UnityEngine.Random.InitState(1);
+            int lastStaysLast = 0;  // stage 3 (the player moves first): the enemy deck is 24, 11, 12, 13, 14, 16, 18, 20, 22, 1, 2, 4
+            for (int start = 0; start < 16; start++)
+            {
+                run.User.StageToday[3] = 0;
+                run.Run("scene Event", "tap Canvas/Event/Item", "tap Canvas/Event/StageDialog/List/0", "tap Canvas/Event/CheckDialog/Play");
+                var hand = Regex.Matches(run.Player.Show().Split("\n  EnemyHand\n")[1], @"Chara \[chara_deckicon_(\d+)\]").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+                Assert.Equal(new[] { 1, 2, 4, 11, 12, 13, 14, 16, 18, 20, 22, 24 }, hand.OrderBy(u => u));
+                Assert.Equal(24, hand[0]);
+                if (hand[11] == 4) lastStaysLast++;
+            }
+            Assert.True(lastStaysLast <= 3, lastStaysLast + " of 16");  // one in eleven for an even shuffle
+        }
+
+        [Fact]
         public void TheOpeningStartsTheTutorialBattleWhoseEndMovesTheProgressOnToHome()
         {
             using var run = GameRun.Start();
@@ -224,6 +243,24 @@ namespace Game.Tests
             Assert.Contains("Player_HI_X3_Y0 [chara_piece_8]\n      Piece [piece_back_7]", screen);
             Assert.Contains("Mass_X4_Y1\n      Area [area, blue]", screen);  // the promoted RY's diagonal
             Assert.Contains("EnemyMass \"3\"", screen);
+        }
+
+        [Fact]
+        public void AnAttackFromASquareThatFourOfItsSideCoverGainsTenPercent()
+        {
+            // the player's HI at (3,2), covered by its HI at (3,0) and KA at (1,0), (5,0), reaches the enemy KY's (3,4)
+            using var run = Replay("1_8_5000_300&2_7_5000_300&3_7_5000_300&4_8_5000_300", "1_3_5000_300", "1_3_0&1_3_6&2_1_0&2_0_6&3_5_0&3_6_6&4_3_2", 30);
+            var ky = run.Player.Find("Board/Models/Enemy_KY_X3_Y6").GetComponent<BoardItem>().unitManager;
+            Assert.Equal(5000 - 471, ky.hp);  // 330 (300 x 1.10) and 15% of each engaged unit's attack, less the KY's defence; 444 with 1%
+        }
+
+        [Fact]
+        public void AUnitWhoseDefenceSkillLowersItsAttackAddsLessToAnEngagedAttack()
+        {
+            // the enemy KI of skill 69 at (3,6), hit by the player's HI at (3,3), loses 20% attack; then it covers the square of the enemy KI at (4,5) that hits the HI
+            using var run = Replay("1_8_5000_300&2_2_600_200&3_8_5000_300", "1_97_5000_300&2_2_600_200&3_6_5000_300", "2_3_0&1_3_6&1_3_1&2_0_6&3_3_3&3_4_5", 30);
+            var hi = run.Player.Find("Board/Models/Player_HI_X3_Y3").GetComponent<BoardItem>().unitManager;
+            Assert.Equal(5000 - 350, hi.hp);  // 315 (300 x 1.05) and 36 (15% of the skill unit's 300 x 0.80), less the HI's defence; 360 with its attack up 1%
         }
 
         [Fact]

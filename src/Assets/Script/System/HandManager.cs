@@ -124,10 +124,13 @@ public class HandManager : MonoBehaviour
         if (list == null || list.Count <= 0) { return list; }
         var topData = list[0];
         list.RemoveAt(0);
-        list.Sort((a, b) =>
+        for (int i = list.Count - 1; i > 0; i--)
         {
-            return Random.value < 0.5f ? 1 : -1;
-        });
+            int j = Random.Range(0, i + 1);
+            var data = list[i];
+            list[i] = list[j];
+            list[j] = data;
+        }
         list.Insert(0, topData);
 
         return list;
@@ -458,6 +461,12 @@ public class HandManager : MonoBehaviour
         {
             touch = Input.GetTouch(0);
             position = touch.position;
+            touchFlag = true;
+        }
+        // マウス入力を判定
+        else if (Input.GetMouseButton(0))
+        {
+            position = Input.mousePosition;
             touchFlag = true;
         }
 

@@ -350,7 +350,7 @@ public class UnitManager
 
     public float GetAtkBuff()
     {
-        float atkBuff = 1 - GetAtkDown();
+        float atkBuff = 1 - GetAtkDown() + permanentAtkDeBuff;
         if (!IsWeakness())
         {
             atkBuff += permanentAtkBuff + temporaryAtkBuff;
@@ -374,7 +374,7 @@ public class UnitManager
         else
         {
             permanentAtkDeBuff += power / 100;
-            AddStatusEffect(StatusEffectCategory.AtkDown, Infinite, -1);
+            AddStatusEffect(StatusEffectCategory.AtkDown, Infinite);
         }
     }
 

@@ -117,11 +117,11 @@ public class AIManager : MonoBehaviour
 
         //####################################
         //[0]がない1だからInnnだとコマのidはそのままでいいことになる
-        new KomaDir[5] {new KomaDir(1, 1), new KomaDir(1, 0), new KomaDir(1, -1), new KomaDir(-1, 1), new KomaDir(1, -1)},    //[4]王[前][左右前][左右後]
-		new KomaDir[6] {new KomaDir(1, 1), new KomaDir(1, 0), new KomaDir(1, -1), new KomaDir(0, 1), new KomaDir(0, -1), new KomaDir(1, 0)},//[5]金[前][左右前][左右][後]
+        new KomaDir[5] {new KomaDir(1, 1), new KomaDir(1, 0), new KomaDir(1, -1), new KomaDir(-1, 1), new KomaDir(-1, -1)},    //[4]王[前][左右前][左右後]
+		new KomaDir[6] {new KomaDir(1, 1), new KomaDir(1, 0), new KomaDir(1, -1), new KomaDir(0, 1), new KomaDir(0, -1), new KomaDir(-1, 0)},//[5]金[前][左右前][左右][後]
         new KomaDir[8] {new KomaDir(1, 1), new KomaDir(2, 2), new KomaDir(1, -1), new KomaDir(2, -2), new KomaDir(-1, 1), new KomaDir(-2, 2), new KomaDir(-1, -1), new KomaDir(-2, -2)},//[6]飛車[前/後/横][前前/後後/横横]
         new KomaDir[8] {new KomaDir(1, 0), new KomaDir(2, 0), new KomaDir(-1, 0), new KomaDir(-2,0), new KomaDir(0, 1), new KomaDir(0, 2), new KomaDir(0, -1), new KomaDir(0,  -2)},//[7]角行[斜ひだり/右+前/後/横][斜ひだり/右]
-        new KomaDir[8] {new KomaDir(1, 1), new KomaDir(1, 0), new KomaDir(1, -1), new KomaDir(0, 1), new KomaDir(0, -1), new KomaDir(1, 0), new KomaDir(-1, 1), new KomaDir(1, -1)},//[8]王将[前][左右前]左右][左右後]
+        new KomaDir[8] {new KomaDir(1, 1), new KomaDir(1, 0), new KomaDir(1, -1), new KomaDir(0, 1), new KomaDir(0, -1), new KomaDir(-1, 0), new KomaDir(-1, 1), new KomaDir(-1, -1)},//[8]王将[前][左右前]左右][左右後]
     };
 
     /// <summary>方向を保存する、x・yは-1~1のみ</summary>
@@ -273,7 +273,7 @@ public class AIManager : MonoBehaviour
         {
             result.result.Sort((a, b) =>
             {
-                return (int)(b.value - a.value);
+                return b.value.CompareTo(a.value);
             });
         }
 
@@ -712,7 +712,7 @@ public class AIManager : MonoBehaviour
         }
 
         myActiveCount += myOnUnit - enOnUnit;
-        float activeCountMax = Mathf.Lerp(1.0f, 0.5f, (boardManager.gameInfo.turn / 20));
+        float activeCountMax = Mathf.Lerp(1.0f, 0.5f, (boardManager.gameInfo.turn / 20f));
         myActiveCount += myEvo * activeCountMax * 0.5f;
         enActiveCount += enEvo * activeCountMax;
 
@@ -745,7 +745,7 @@ public class AIManager : MonoBehaviour
             }
         }
 
-        float remainTurn = 1.0f - boardManager.gameInfo.turn / 20;
+        float remainTurn = 1.0f - boardManager.gameInfo.turn / 20f;
 
         playerNewPiece *= remainTurn;
         enemyNewPiece *= remainTurn;

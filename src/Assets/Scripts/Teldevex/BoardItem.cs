@@ -242,7 +242,8 @@ public class BoardItem : MonoBehaviour
 			skillEffectAnimation = null;
 		}
 
-		GameObject go = Instantiate(Resources.Load("Skill Effect/Prefabs/Skill Effect " + skillId + extraString)) as GameObject;
+		Object prefab = Resources.Load("Skill Effect/Prefabs/Skill Effect " + skillId + extraString);
+		GameObject go = prefab != null ? Instantiate(prefab) as GameObject : null;
 		if(go != null)
 		{
 			skillEffectAnimation = go.GetComponent<EffectAnimation>();
