@@ -1,6 +1,7 @@
 using System;
 using GameServer;
 using JALNEDOR;
+using Player.Scenes;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -65,8 +66,7 @@ namespace Game.Tests
                 + Uri.EscapeDataString("ご要望をどうぞ\n\n--- 消さないでください ---\n\nGmail    : hanako@gmail.com\n"), said);
 
             // a form with no dropdown in its inspector mails with no category
-            typeof(ContactManagerUGUIBase).GetField("_dropdown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(run.Player.Find("Samples/Contact").GetComponent<ContactManagerUGUIBase>(), null);
+            SceneKit.Set(run.Player.Find("Samples/Contact").GetComponent<ContactManagerUGUIBase>(), "_dropdown", null);
             Assert.Contains("open URL: mailto:help@example.com?subject=SengokuShogi&body=" + Uri.EscapeDataString("\n\n--- 消さないでください ---\n\nGmail    : hanako@gmail.com\n"),
                 run.Run("call ContactManagerUGUIBase.OpenMailer"));
         }
