@@ -148,7 +148,7 @@ public class AssetBundleManagerSample : MonoBehaviour, IAssetBundleManagerEvent
         if (sprite == null) {
             return;
         }
-        Image temp = Instantiate(_icon) as Image;
+        Image temp = Instantiate(_icon);
         temp.transform.SetParent(_icon.transform.parent);
         temp.gameObject.SetActive(true);
         temp.sprite = sprite;

@@ -150,7 +150,7 @@ public class AssetBundleSample : MonoBehaviour, IAssetBundleLoadEvent
         if (sprite == null) {
             return;
         }
-        Image temp = Instantiate(_icon) as Image;
+        Image temp = Instantiate(_icon);
         temp.transform.SetParent(_icon.transform.parent);
         temp.gameObject.SetActive(true);
         temp.sprite = sprite;
