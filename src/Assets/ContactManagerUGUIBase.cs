@@ -112,15 +112,14 @@ namespace JALNEDOR
 				return;
 			}
 			
-			int logIn;
-			logIn = this._gmailInputField.text.IndexOf("@");
+			int atMarkIndex = this._gmailInputField.text.IndexOf("@");
 
-			if(logIn > 0)
+			if(atMarkIndex > 0)
 			{
-				this._gmailInputField.text = this._gmailInputField.text.Substring(0, logIn);
+				this._gmailInputField.text = this._gmailInputField.text.Substring(0, atMarkIndex);
 				this._gmailInputField.text += "@gmail.com";
 			}
-			else if(logIn == 0)
+			else if(atMarkIndex == 0)
 			{
 				this.ErrorGmail();
 				return;

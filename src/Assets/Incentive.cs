@@ -234,11 +234,9 @@ namespace JALNEDOR
 			//初回判定後、最後のみの判定
 			string lastKey = this.GetKey(incentiveDto, "lastKey");
 
-			int logIn;
+			int last = PlayerPrefs.GetInt(lastKey, 0);
 
-			logIn = PlayerPrefs.GetInt(lastKey, 0);
-
-			bool incentiveDtoLast = logIn == 1;
+			bool incentiveDtoLast = last == 1;
 
 			if (incentiveDtoLast == true && incentiveDto.last == true)
 			{
