@@ -282,7 +282,7 @@ public static class DataManager
 		if (image)
 		{
 			UnitManager.GetCutInSprite(mst.id, image);
-			image.transform.localPosition = new Vector3((float)mst.p_x[category], (float)mst.p_y[category], 0f);
+			image.transform.localPosition = new Vector3(mst.p_x[category], mst.p_y[category], 0f);
 			image.transform.localScale = Vector3.one * (mst.p_s[category] / 100f);
 		}
 	}

@@ -292,8 +292,8 @@ namespace JALNEDOR.Json
 						}
 						else if (paramater[i + 1] == null)
 						{
-							form.AddField(paramater[i].ToString(), (string)null);
-							post.Add(paramater[i].ToString(), (string)null);
+							form.AddField(paramater[i].ToString(), null);
+							post.Add(paramater[i].ToString(), null);
 						}
 						else
 						{
