@@ -1,5 +1,4 @@
 using JALNEDOR;
-using CF.Asset;
 using UnityEngine;
 using UnityEngine.UI;
 

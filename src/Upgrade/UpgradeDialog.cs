@@ -1,5 +1,4 @@
 using JALNEDOR;
-using CF.Asset;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

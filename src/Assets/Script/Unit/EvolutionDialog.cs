@@ -4,7 +4,6 @@ using UnityEngine ;
 using UnityEngine.UI ;
 using JALNEDOR ;
 using JALNEDOR.Json ;
-using CF.Controller ;
 
 public class EvolutionDialog : MonoBehaviour {
     [SerializeField]

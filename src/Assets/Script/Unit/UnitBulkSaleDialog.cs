@@ -3,7 +3,6 @@ using System.Collections.Generic ;
 using UnityEngine ;
 using UnityEngine.UI ;
 using JALNEDOR.Json ;
-using CF.Controller ;
 
 public class UnitBulkSaleDialog : MonoBehaviour {
     [SerializeField]
