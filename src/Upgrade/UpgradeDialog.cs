@@ -89,8 +89,8 @@ public class UpgradeDialog : MonoBehaviour
         {
             if (j != null)
             {
-                DataManager.InsertHstItem(DataManager.GetType.Kyouka, Category.Item, 1, DataManager.GetCurrencyValue(Currency.Coin), DataManager.GetCurrencyValue(Currency.Coin) - needCoin);
-                DataManager.InsertHstItem(DataManager.GetType.Kyouka, Category.Item, 3, DataManager.GetCurrencyValue(Currency.Soul), DataManager.GetCurrencyValue(Currency.Soul) - needSoul);
+                DataManager.InsertHstItem(DataManager.GetType.Kyouka, Category.Item, (int)Currency.Coin, DataManager.GetCurrencyValue(Currency.Coin), DataManager.GetCurrencyValue(Currency.Coin) - needCoin);
+                DataManager.InsertHstItem(DataManager.GetType.Kyouka, Category.Item, (int)Currency.Soul, DataManager.GetCurrencyValue(Currency.Soul), DataManager.GetCurrencyValue(Currency.Soul) - needSoul);
                 DataManager.CheckCurrency(Currency.Coin, needCoin, true);
                 DataManager.CheckCurrency(Currency.Soul, needSoul, true);
                 upgradeEffectDialog.Open();
