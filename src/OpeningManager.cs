@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,6 +33,4 @@ public class OpeningManager : MonoBehaviour
             SceneChange.FadeInOut("Game");
         });
     }
-
-    static Action adl = null;
 }

@@ -96,8 +96,5 @@ public class DeviceChengeController : MonoBehaviour
         public int errorCode;
     }
 
-    /// <summary>引継完了時の取エラー</summary>
-    private static Action<DeviceChangeJson> ach;
-
     #endregion
 }
