@@ -282,9 +282,7 @@ public class MissionManager : MonoBehaviour
     {
         if (dto.clear && !dto.received)
         {
-            bool isDaily = dto.isDaily;
-
-            var con = new JsonController<JsonBase>(Url.Home("MissionReceived"), true, r =>
+            new JsonController<JsonBase>(Url.Home("MissionReceived"), true, r =>
             {
                 //成功
                 Success(ni, dto);
@@ -365,7 +363,7 @@ public class MissionManager : MonoBehaviour
 
         if (!dto.clear)
         {
-            var con = new JsonController<JsonBase>(Url.Home("MissionClear"), true, j =>
+            new JsonController<JsonBase>(Url.Home("MissionClear"), true, j =>
             {
                 dto.clear = true;
 

@@ -134,7 +134,7 @@ public class NewsManager : MonoBehaviour
     {
         if (dto.isRead == 0)
         {
-            var con = new JsonController<JsonBase>(Url.Home("SetRead"), r =>
+            new JsonController<JsonBase>(Url.Home("SetRead"), r =>
             {
                 //成功
                 SuccessPage(dto);

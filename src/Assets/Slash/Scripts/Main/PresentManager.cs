@@ -182,7 +182,7 @@ public class PresentManager : MonoBehaviour
             return;
         }
 
-        var con = new JsonController<JsonBase>(Url.Home("GetPresent"), true, r =>
+        new JsonController<JsonBase>(Url.Home("GetPresent"), true, r =>
         {
             //成功
             SuccessGetOne();
@@ -335,7 +335,7 @@ public class PresentManager : MonoBehaviour
             return;
         }
 
-        var con = new JsonController<JsonBase>(Url.Home("GetPresent"), true, r =>
+        new JsonController<JsonBase>(Url.Home("GetPresent"), true, r =>
         {
             //成功
             SuccessGet(pList);

@@ -25,7 +25,7 @@ public class ProfileManager : MonoBehaviour
 
     public void ConnectProfile(int userId)
     {
-        var con = new JsonController<ProfileJson>(Url.Data("GetProfile"), true, r =>
+        new JsonController<ProfileJson>(Url.Data("GetProfile"), true, r =>
         {
             //成功
             SuccessProfile(r);
