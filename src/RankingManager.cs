@@ -81,8 +81,8 @@ public class RankingManager : MonoBehaviour
         }
         rankingList = json.rankingDtoList;
         buttonObject.SetActive(json.seasonId > 1);
-        buttonText.text = Localization.GetText((int)rankingType == 0 ? "t11" : (rankingType == RankingType.Prev ? "t255" : "t10"));   // 先週表示 : 専用ペット使用者数表示
-        seasonText.text = Localization.GetText((int)rankingType == 0 ? "t12" : (rankingType == RankingType.Prev ? "t13" : "t256"));     // 週間ランキング : 先週 : 専用ペット使用者ランキング
+        buttonText.text = Localization.GetText(rankingType == RankingType.Current ? "t11" : (rankingType == RankingType.Prev ? "t255" : "t10"));   // 先週表示 : 専用ペット使用者数表示
+        seasonText.text = Localization.GetText(rankingType == RankingType.Current ? "t12" : (rankingType == RankingType.Prev ? "t13" : "t256"));     // 週間ランキング : 先週 : 専用ペット使用者ランキング
         System.TimeSpan restTime;
         System.TimeSpan.TryParse(json.restTime, out restTime);
         string restText = string.Empty;
