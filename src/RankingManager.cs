@@ -51,7 +51,7 @@ public class RankingManager : MonoBehaviour
     public void OpenOtherRanking()
     {
         var i = (int)rankingType + 1;
-        if (i > 2)
+        if (i > (int)RankingType.Top)
         {
             i = 0;
         }

@@ -26,7 +26,7 @@ public class EventItem : MonoBehaviour
         this.eventManager = eventManager;
         this.dto = dto;
         var isJapanese = SaveData.Japanese;
-        var chara = dto.itemCategory == 0;
+        var chara = (Category)dto.itemCategory == Category.Unit;
         if (dto.treasureType <= 0 || dto.treasureType > dto.getTreasure)
         {
             if (chara)
@@ -98,7 +98,7 @@ public class EventItem : MonoBehaviour
             return;
         }
         //ユニット獲得時所持数が足りない場合警告が入る
-        if (dto.itemCategory == 0 && PossessionManager.Instance != null && PossessionManager.Instance.OpenNumWarning())
+        if ((Category)dto.itemCategory == Category.Unit && PossessionManager.Instance != null && PossessionManager.Instance.OpenNumWarning())
         {
             return;
         }

@@ -94,15 +94,15 @@ public class EventManager : MonoBehaviour
             {
                 continue;
             }
-            switch (dto.category)
+            switch ((StageCategory)dto.category)
             {
-                case 0:
+                case StageCategory.Normal:
                     normalStageList.Add(dto);
                     break;
-                case 1:
+                case StageCategory.Item:
                     itemStageList.Add(dto);
                     break;
-                case 2:
+                case StageCategory.Unit:
                     unitStageList.Add(dto);
                     break;
             }
@@ -153,7 +153,7 @@ public class EventManager : MonoBehaviour
         {
             new JALNEDOR.Json.JsonController<StageEnemyJson>(Url.Stage("SetPlay"), (j) => 
             {
-                if (j != null && j.enemyUnitList != null && j.enemyUnitList.Count >= 12 && j.userUnitList != null && j.userUnitList.Count >= 12)
+                if (j != null && j.enemyUnitList != null && j.enemyUnitList.Count >= HandManager.DeckNum && j.userUnitList != null && j.userUnitList.Count >= HandManager.DeckNum)
                 {
                     DataManager.EnemyJson = j;
                     TreasureManager.SetStage(dto);

@@ -259,12 +259,12 @@ public class LeagueManager : MonoBehaviour
                 int itemId = int.Parse(p[1]);
                 int itemNum = int.Parse(p[2]);
 
-                if (itemCategory == 0)
+                if ((Category)itemCategory == Category.Unit)
                 {
                     UnitManager.GetBoardSprite(itemId, rewardImage);
                     rewardNum.text = string.Empty;
                 }
-                else if (itemCategory == 1)
+                else if ((Category)itemCategory == Category.Item)
                 {
                     rewardImage.sprite = DataManager.GetItemSprite(itemId);
                     rewardNum.text = "x" + itemNum;

@@ -65,12 +65,12 @@ public class LoginBonusManager : MonoBehaviour
     /// <summary>ログインボーナスの処理</summary>
     private void SetItem(LoginBonusDto dto, Image image, Text text)
     {
-        if (dto.itemType == 0)
+        if ((Category)dto.itemType == Category.Unit)
         {
             UnitManager.GetBoardSprite(dto.itemId, image);
             text.text = string.Empty;
         }
-        else if (dto.itemType == 1)
+        else if ((Category)dto.itemType == Category.Item)
         {
             image.sprite = DataManager.GetItemSprite(dto.itemId);
             text.text = "x" + dto.itemNum;

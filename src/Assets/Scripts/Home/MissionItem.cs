@@ -35,7 +35,7 @@ public class MissionItem : MonoBehaviour
 
         this.dto = dto;
 
-        bool useUnitItemBoard = dto.itemCategory == 0;
+        bool useUnitItemBoard = (Category)dto.itemCategory == Category.Unit;
 
         if (useUnitItemBoard)
         {

@@ -56,8 +56,8 @@ public class BattleLogItem : MonoBehaviour
         var myMass = sente ? dto.sente_mass : dto.gote_mass;
         var enemyMass = !sente ? dto.sente_mass : dto.gote_mass;
 
-        var draw = dto.result == 2;
-        var win = dto.result == 0;
+        var draw = (Result)dto.result == Result.Draw;
+        var win = (Result)dto.result == Result.Win;
 
         myResultImage.sprite = draw ? drawSprite : win ? winSprite : loseSprite;
         enemyResultImage.sprite = draw ? drawSprite : !win ? winSprite : loseSprite;

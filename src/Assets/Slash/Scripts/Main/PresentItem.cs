@@ -59,7 +59,7 @@ public class PresentItem : MonoBehaviour
 
         bool j = SaveData.Japanese;
 
-        bool isUnit = dto.pType == 0;
+        bool isUnit = (Category)dto.pType == Category.Unit;
 
         if (isUnit)
         {

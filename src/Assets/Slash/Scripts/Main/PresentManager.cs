@@ -151,13 +151,13 @@ public class PresentManager : MonoBehaviour
     {
         currentPresentItem = ni;
 
-        if(ni.dto.pType == 0)
+        if((Category)ni.dto.pType == Category.Unit)
         {
             UnitManager.GetBoardSprite(ni.dto.pId, iconImage);
 
             itemText.text = Localization.GetText(DataManager.GetMstUnit(ni.dto.pId).name) + " x" + ni.dto.pNum;
         }
-        else if(ni.dto.pType == 1)
+        else if((Category)ni.dto.pType == Category.Item)
         {
             if (DataManager.CheckCurrency(ni.dto.pId))
             {
@@ -235,9 +235,9 @@ public class PresentManager : MonoBehaviour
                 continue;
             }
 
-            switch (pd.pType)
+            switch ((Category)pd.pType)
             {
-                case 0:
+                case Category.Unit:
 
                     for (int j = 0, n2 = pd.pNum; j < n2; j++)
                     {
@@ -247,7 +247,7 @@ public class PresentManager : MonoBehaviour
                     }
 
                     break;
-                case 1:
+                case Category.Item:
                     resourceItemList.Add(new AddItemDto(pd.pId, pd.pNum));
 
                     InsertHstItem(pd, pd.pNum);
@@ -296,7 +296,7 @@ public class PresentManager : MonoBehaviour
                 continue;
             }
 
-            if (!all && dto.pType == 0)
+            if (!all && (Category)dto.pType == Category.Unit)
             {
                 continue;
             }
@@ -389,11 +389,11 @@ public class PresentManager : MonoBehaviour
             node.transform.SetParent(getDialogContent);
             node.transform.localScale = Vector3.one;
 
-            if (presentList[i].pType == 0)
+            if ((Category)presentList[i].pType == Category.Unit)
             {
                 node.SetInfo("・ " + Localization.GetText(DataManager.GetMstUnit(presentList[i].pId).name) + " x" + presentList[i].pNum);
             }
-            else if (presentList[i].pType == 1)
+            else if ((Category)presentList[i].pType == Category.Item)
             {
                 node.SetInfo("・ " + Localization.GetText(DataManager.GetMstItem(presentList[i].pId).name) + " x" + presentList[i].pNum);
             }
