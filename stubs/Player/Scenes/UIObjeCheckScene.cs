@@ -1,4 +1,4 @@
-// Stands in for the "UIObjeCheckSample" scene (build index 14): the Stage0_shot scripts' sample, a screen-space canvas
+// Stands in for the "UIObjeCheckSample" scene (build index 14): the UIObjeCheck scripts' sample, a screen-space canvas
 // whose nodes show their body only inside the viewport; each node is dragged (Testaaa), a drop zone logs the drop, a coin turns.
 using CalnoVex;
 using UnityEngine;
