@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;//リスト使うための名前空間
-using mjson;
 
 /// <summary>
 /// 盤面上のコマに設定したりするやつです。

@@ -1,6 +1,5 @@
 using UnityEngine;
 using CalnoVex;
-using CakeUtility;
 
 public class UIObjeCheckNode : MonoBehaviour
 {

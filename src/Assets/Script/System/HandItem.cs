@@ -1,4 +1,3 @@
-using Vallatec;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using System.Text;
-using Vallatec;
 
 /// <summary>
 /// 盤面情報へと流し込む手札を管理する

@@ -1,4 +1,0 @@
-// UIGameObjectCheckUli.cs の using CakeUtility; が参照する名前空間(型は無い)
-namespace CakeUtility
-{
-}
