@@ -1683,39 +1683,39 @@ public class BoardManager : MonoBehaviour
 
     void CheckFu(UnitManager unitManager)
     {
-        int usawa = GetDirection(unitManager.isPlayer);
-        CheckMass(unitManager, unitManager.x, unitManager.y + usawa);
+        int direction = GetDirection(unitManager.isPlayer);
+        CheckMass(unitManager, unitManager.x, unitManager.y + direction);
     }
     void CheckKy(UnitManager unitManager)
     {
-        int usawa = GetDirection(unitManager.isPlayer);
-        CheckMass(unitManager, unitManager.x, unitManager.y + usawa);
-        CheckMass(unitManager, unitManager.x, unitManager.y + usawa + usawa);
+        int direction = GetDirection(unitManager.isPlayer);
+        CheckMass(unitManager, unitManager.x, unitManager.y + direction);
+        CheckMass(unitManager, unitManager.x, unitManager.y + direction + direction);
     }
     void CheckKe(UnitManager unitManager)
     {
-        int usawa = GetDirection(unitManager.isPlayer);
-        CheckMass(unitManager, unitManager.x - 1, unitManager.y + usawa * 2);
-        CheckMass(unitManager, unitManager.x + 1, unitManager.y + usawa * 2);
+        int direction = GetDirection(unitManager.isPlayer);
+        CheckMass(unitManager, unitManager.x - 1, unitManager.y + direction * 2);
+        CheckMass(unitManager, unitManager.x + 1, unitManager.y + direction * 2);
     }
     void CheckGi(UnitManager unitManager)
     {
-        int usawa = GetDirection(unitManager.isPlayer);
-        CheckMass(unitManager, unitManager.x - 1, unitManager.y + usawa);
-        CheckMass(unitManager, unitManager.x, unitManager.y + usawa);
-        CheckMass(unitManager, unitManager.x + 1, unitManager.y + usawa);
-        CheckMass(unitManager, unitManager.x - 1, unitManager.y - usawa);
-        CheckMass(unitManager, unitManager.x + 1, unitManager.y - usawa);
+        int direction = GetDirection(unitManager.isPlayer);
+        CheckMass(unitManager, unitManager.x - 1, unitManager.y + direction);
+        CheckMass(unitManager, unitManager.x, unitManager.y + direction);
+        CheckMass(unitManager, unitManager.x + 1, unitManager.y + direction);
+        CheckMass(unitManager, unitManager.x - 1, unitManager.y - direction);
+        CheckMass(unitManager, unitManager.x + 1, unitManager.y - direction);
     }
     void CheckKi(UnitManager unitManager)
     {
-        int usawa = GetDirection(unitManager.isPlayer);
-        CheckMass(unitManager, unitManager.x - 1, unitManager.y + usawa);
-        CheckMass(unitManager, unitManager.x, unitManager.y + usawa);
-        CheckMass(unitManager, unitManager.x + 1, unitManager.y + usawa);
+        int direction = GetDirection(unitManager.isPlayer);
+        CheckMass(unitManager, unitManager.x - 1, unitManager.y + direction);
+        CheckMass(unitManager, unitManager.x, unitManager.y + direction);
+        CheckMass(unitManager, unitManager.x + 1, unitManager.y + direction);
         CheckMass(unitManager, unitManager.x - 1, unitManager.y);
         CheckMass(unitManager, unitManager.x + 1, unitManager.y);
-        CheckMass(unitManager, unitManager.x, unitManager.y - usawa);
+        CheckMass(unitManager, unitManager.x, unitManager.y - direction);
     }
     void CheckKa(UnitManager unitManager, bool promoted)
     {
