@@ -590,9 +590,9 @@ public class AIManager : MonoBehaviour
 
         int myOnUnit = 0;
         int enOnUnit = 0;
-        for (int y = 0; y < 7; y++)
+        for (int y = 0; y < BoardManager.MassNum; y++)
         {
-            for (int x = 0; x < 7; x++)
+            for (int x = 0; x < BoardManager.MassNum; x++)
             {
 
                 //自分・敵ごとの置ける場所の数を加算

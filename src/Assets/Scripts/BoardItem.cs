@@ -305,8 +305,8 @@ public class BoardItem : MonoBehaviour
         myPos.y = 0;
         enemyPos.y = 0;
 
-        float x = (enemyPos.x - myPos.x) / 0.513f;//0.5f猫
-        float z = (enemyPos.z - myPos.z) / 0.513f;//先を丸める
+        float x = (enemyPos.x - myPos.x) / BoardManager.MassSize;//0.5f猫
+        float z = (enemyPos.z - myPos.z) / BoardManager.MassSize;//先を丸める
         float dis = Mathf.Sqrt(x * x + z * z) * 0.5f;//どれくらいSpriteを伸ばすか
         float angle = Mathf.Atan2(x, z) * Mathf.Rad2Deg;//角度計算してみまーす
 

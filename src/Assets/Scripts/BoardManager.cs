@@ -1559,9 +1559,9 @@ public class BoardManager : MonoBehaviour
 
     void PlayDamageAnimation()
     {
-        for (int y = 0; y < 7; y++)
+        for (int y = 0; y < MassNum; y++)
         {
-            for (int x = 0; x < 7; x++)
+            for (int x = 0; x < MassNum; x++)
             {
                 gameInfo.SetDamageAnimation(x, y, false);
                 gameInfo.SetDamageAnimation(x, y, true);
@@ -1933,7 +1933,7 @@ public class BoardManager : MonoBehaviour
             return false;
         }
 
-        string[] unitArray = (kifuArray[1]).Split('~');
+        string[] unitArray = (kifuArray[1]).Split(HandManager.SplitPlayer);
         if (unitArray.Length < 2) { return false; }
         DataManager.PlayerKifuUnitList.Clear();
         DataManager.EnemyKifuUnitList.Clear();
@@ -1959,7 +1959,7 @@ public class BoardManager : MonoBehaviour
         int kifuSente = 0;
         if (!int.TryParse(kifuArray[0], out kifuSente)) { return false; }
 
-        string[] unitArray = (kifuArray[1]).Split('~');
+        string[] unitArray = (kifuArray[1]).Split(HandManager.SplitPlayer);
         if (unitArray.Length < 2) { return false; }
         List<UnitManager> plist = new List<UnitManager>();
         List<UnitManager> elist = new List<UnitManager>();
@@ -2804,7 +2804,7 @@ public class BoardManager : MonoBehaviour
                 u.PermanentDefBuffUp(um.mstSkill.power);
                 if (u.GetStatusEffect(StatusEffectCategory.DamageDown) == null)
                 {
-                    u.AddStatusEffect(StatusEffectCategory.DamageDown, 999);
+                    u.AddStatusEffect(StatusEffectCategory.DamageDown, UnitManager.Infinite);
                 }
                 effectTarget.Add(u);
                 cutIn = true;
@@ -2836,7 +2836,7 @@ public class BoardManager : MonoBehaviour
                 for (int i = 0, iMax = buList.Count; i < iMax; i++)
                 {
                     def = buList[i];
-                    if (def != null && (int)def.pieceType > 8)
+                    if (def != null && def.pieceType > PieceType.OU)
                     {
                         def.AttackerAtkBuffUp(atk.mstSkill.power);
 
@@ -3006,7 +3006,7 @@ public class BoardManager : MonoBehaviour
                         def = buList[i];
                         if (def != null)
                         {
-                            def.AddStatusEffect(StatusEffectCategory.DeadlyPoison, 999, atk.mstSkill.power, (b) => { if (b) { effectTarget.Add(def); cutIn = true; } });
+                            def.AddStatusEffect(StatusEffectCategory.DeadlyPoison, UnitManager.Infinite, atk.mstSkill.power, (b) => { if (b) { effectTarget.Add(def); cutIn = true; } });
                         }
                     }
                 }
@@ -3042,7 +3042,7 @@ public class BoardManager : MonoBehaviour
                     }
                     for (int i = 0, iMax = targetList.Count; i < iMax; i++)
                     {
-                        targetList[i].AddStatusEffect(StatusEffectCategory.AtkDown, 999, atk.mstSkill.power, (b) => { if (b) { effectTarget.Add(targetList[i]); cutIn = true; } });
+                        targetList[i].AddStatusEffect(StatusEffectCategory.AtkDown, UnitManager.Infinite, atk.mstSkill.power, (b) => { if (b) { effectTarget.Add(targetList[i]); cutIn = true; } });
                     }
                 }
                 else if (atk.mstSkill.id == 115 || atk.mstSkill.id == 116)
@@ -3402,7 +3402,7 @@ public class BoardManager : MonoBehaviour
                 for (int i = 0, iMax = buList.Count; i < iMax; i++)
                 {
                     def = buList[i];
-                    if (def != null && (int)def.pieceType > 8)
+                    if (def != null && def.pieceType > PieceType.OU)
                     {
                         attackFlag = true;
                     }
@@ -4251,22 +4251,22 @@ public class BoardManager : MonoBehaviour
         //Animaterに紐づけ
         if (um.mstSkill.id == 66)
         {
-            um.AddStatusEffect(StatusEffectCategory.Obstruct, 999, -1);
+            um.AddStatusEffect(StatusEffectCategory.Obstruct, UnitManager.Infinite, -1);
         }
         else if (um.mstSkill.id == 22 || um.mstSkill.id == 23 || um.mstSkill.id == 43 || um.mstSkill.id == 44 || um.mstSkill.id == 45
             || um.mstSkill.id == 70 || um.mstSkill.id == 71 || um.mstSkill.id == 93 || um.mstSkill.id == 94)
         {
-            um.AddStatusEffect(StatusEffectCategory.Pursue, 999, -1);
+            um.AddStatusEffect(StatusEffectCategory.Pursue, UnitManager.Infinite, -1);
         }
         else if (um.mstSkill.id == 37 || um.mstSkill.id == 38 || um.mstSkill.id == 34 || um.mstSkill.id == 48 || um.mstSkill.id == 55 || um.mstSkill.id == 56
             || um.mstSkill.id == 89 || um.mstSkill.id == 90
             || um.mstSkill.id == 121 || um.mstSkill.id == 122 || um.mstSkill.id == 132)
         {
-            um.AddStatusEffect(StatusEffectCategory.CounterAttack, 999, -1);
+            um.AddStatusEffect(StatusEffectCategory.CounterAttack, UnitManager.Infinite, -1);
         }
         else if (um.mstSkill.id == 3 || um.mstSkill.id == 103 || um.mstSkill.id == 104)
         {
-            um.AddStatusEffect(StatusEffectCategory.CounterAttack, 999, -1);
+            um.AddStatusEffect(StatusEffectCategory.CounterAttack, UnitManager.Infinite, -1);
         }
         else if (um.mstSkill.id == 10 || um.mstSkill.id == 11 || um.mstSkill.id == 117 || um.mstSkill.id == 118)
         {

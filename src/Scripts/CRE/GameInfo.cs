@@ -121,8 +121,8 @@ public class GameInfo : MonoBehaviour
 
     [SerializeField] DamageAnimation damageAnimation;
     [SerializeField] DamageAnimation recoverAnimation;
-    [SerializeField] DamageAnimation[,] damageAnimationList = new DamageAnimation[ 7, 7 ];
-    [SerializeField] DamageAnimation[,] recoverAnimationList = new DamageAnimation[ 7, 7 ];
+    [SerializeField] DamageAnimation[,] damageAnimationList = new DamageAnimation[ BoardManager.MassNum, BoardManager.MassNum ];
+    [SerializeField] DamageAnimation[,] recoverAnimationList = new DamageAnimation[ BoardManager.MassNum, BoardManager.MassNum ];
 
     const float Offset = 62.9f;
 
@@ -614,9 +614,9 @@ public class GameInfo : MonoBehaviour
     void CreateDamageAnimation()
     {
         bool reverse = !boardManager.White;
-        for ( var y = 0; y < 7; y++ )
+        for ( var y = 0; y < BoardManager.MassNum; y++ )
         {
-            for ( var x = 0; x < 7; x++ )
+            for ( var x = 0; x < BoardManager.MassNum; x++ )
             {
                 CreateDamageAnimation( reverse, x, y, damageAnimation, damageAnimationList );
                 CreateDamageAnimation( reverse, x, y, recoverAnimation, recoverAnimationList );
@@ -697,9 +697,9 @@ public class GameInfo : MonoBehaviour
 
     public void ResetDamageAnimation()
     {
-        for ( int y = 0; y < 7; y++ )
+        for ( int y = 0; y < BoardManager.MassNum; y++ )
         {
-            for ( int x = 0; x < 7; x++ )
+            for ( int x = 0; x < BoardManager.MassNum; x++ )
             {
                 recoverAnimationList[ y, x ].ResetAnimation();
                 damageAnimationList[ y, x ].ResetAnimation();
@@ -778,7 +778,7 @@ public class GameInfo : MonoBehaviour
 
     public int GetEnemyLeaderUnitId()
     {
-        return BoardManager.Tutorial ? 120 :
+        return BoardManager.Tutorial ? BoardManager.TutorialEnemyLeaderID :
             BoardManager.NetPlay ? DataManager.DataJson.enemyUnitList[0].unitId :
             BoardManager.Stage ? DataManager.EnemyJson.enemyUnitList[ 0 ].unitId :
             BoardManager.Instance.IsLoadKifu ? DataManager.EnemyKifuUnitList[ 0 ].unitId : 3;

@@ -584,7 +584,7 @@ public class HandManager : MonoBehaviour
         {
             handItem = handItemList[i];
             // 記録は5枚まで <- ルール上ユニットは最大5枚まで
-            if (i >= 5) { break; }
+            if (i >= HandNum) { break; }
 
             if (handItem != null && handItem.gameObject.activeSelf && !handIndexList.Contains(handItem.unitManager.index))
             {
