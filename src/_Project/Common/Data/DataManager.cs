@@ -20,10 +20,10 @@ public class DataJson : JALNEDOR.Json.JsonBase
 
 	public bool IsDeck()
 	{
-		if(userUnitList == null || userUnitList.Count < 12){
+		if(userUnitList == null || userUnitList.Count < HandManager.DeckNum){
 			return false;
 		}
-		if(enemyUnitList == null || enemyUnitList.Count < 12) {
+		if(enemyUnitList == null || enemyUnitList.Count < HandManager.DeckNum) {
 			return false;
 		}
 		return true;
